@@ -69,11 +69,11 @@ namespace Project.Campaign
         {
             // A tiny texture is enough because DrawTexture stretches it over the whole target
             // rect.
-            overlayTex = new Texture2D(2, 2);
+            overlayTex = new Texture2D(1, 1);
             overlayTex.SetPixel(0, 0, new Color(0.02f, 0.04f, 0.02f, 0.94f));
             overlayTex.Apply();
 
-            panelTex = new Texture2D(2, 2);
+            panelTex = new Texture2D(1, 1);
             panelTex.SetPixel(0, 0, new Color(0.08f, 0.11f, 0.09f, 0.96f));
             panelTex.Apply();
         }
@@ -129,6 +129,27 @@ namespace Project.Campaign
                 finalTokens = EconomyManager.Instance != null ? EconomyManager.Instance.CurrentTokens : 0;
                 // Fallback grade: 0 or 1 error gives "A", 2 or more gives "B".
                 finalGrade = errorsAccumulated <= 1 ? "A" : "B";
+            }
+        }
+
+        /// <summary>
+        /// The keys named on the buttons do what the buttons do.
+        /// </summary>
+        private void Update()
+        {
+            if (!isEndingVisible) return;
+
+            if (Input.GetKeyDown(KeyCode.Alpha1))
+            {
+                RestartCampaignFlow();
+            }
+            else if (Input.GetKeyDown(KeyCode.Alpha2) && SaveManager.Instance != null && SaveManager.Instance.HasSaveGame())
+            {
+                ReloadCheckpointFlow();
+            }
+            else if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
             }
         }
 
@@ -268,6 +289,7 @@ namespace Project.Campaign
             GUI.DrawTexture(new Rect(panelX, panelY + panelHeight - frameThick, panelWidth, frameThick), Texture2D.whiteTexture);
             GUI.DrawTexture(new Rect(panelX, panelY, frameThick, panelHeight), Texture2D.whiteTexture);
             GUI.DrawTexture(new Rect(panelX + panelWidth - frameThick, panelY, frameThick, panelHeight), Texture2D.whiteTexture);
+            GUI.color = Color.white;
 
             // Content is inset 25px left and right and 20px top and bottom inside the panel.
             GUILayout.BeginArea(new Rect(panelX + 25f, panelY + 20f, panelWidth - 50f, panelHeight - 40f));

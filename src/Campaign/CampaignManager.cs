@@ -333,7 +333,7 @@ namespace Project.Campaign
                 return "A (COMMENDED)";
             }
 
-            if (currentErrors <= 2)
+            if (currentErrors <= 2 && totalWrongDecisions <= 1)
             {
                 return "B (ADEQUATE)";
             }

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Project.Player;
 using Project.Interaction;
 using Project.Tasks;
-using Project.Combat;
 using Project.Creature;
 
 namespace Project.Core
@@ -54,6 +53,7 @@ namespace Project.Core
         // State Variables
         // ==========================================
         private PlayerHealth playerHealth;
+        private float lastKnownHealth;
         private Door securityDoor;
 
         // ==========================================
@@ -178,6 +178,7 @@ namespace Project.Core
         {
             if (playerHealth != null)
             {
+                lastKnownHealth = playerHealth.CurrentHealth;
                 playerHealth.OnHealthChanged += HandleHealthChanged;
                 playerHealth.OnPlayerDied += HandlePlayerDied;
             }
@@ -307,11 +308,12 @@ namespace Project.Core
                 heartbeatSource.volume = 0.0f;
             }
 
-            // Play sharp hit sound if damaged
-            if (currentHealth < playerHealth.MaxHealth)
+            // Play sharp hit sound only when health drops, not while it regenerates
+            if (currentHealth < lastKnownHealth)
             {
                 PlaySFX(playerHitClip, 0.7f);
             }
+            lastKnownHealth = currentHealth;
         }
 
         private void HandlePlayerDied()

@@ -32,6 +32,10 @@ namespace Project.Core
 
         private void Update()
         {
+            if (Input.GetKeyDown(toggleDebugKey))
+            {
+                showDebugPanels = !showDebugPanels;
+            }
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Project.Tasks;
-using Project.Audio;
 
 namespace Project.Core
 {

@@ -168,6 +168,13 @@ namespace Project.Core
 
             // --- Assign Personnel Database based on Day ---
             UpdatePersonnelDatabasesForDay(dayNumber);
+
+            // The clock announced the current minute (the shift start) before this schedule was
+            // loaded, so entries set for it are fired here.
+            if (timeManager != null)
+            {
+                HandleMinuteChanged(timeManager.CurrentHour, timeManager.CurrentMinute);
+            }
         }
 
         private void UpdatePersonnelDatabasesForDay(int dayNumber)
@@ -332,7 +339,7 @@ namespace Project.Core
 
             switch (entry.TaskType)
             {
-                case ScheduleTaskType.HarmonicSpecimenFeeding:
+                case ScheduleTaskType.Feeding:
                     TaskManager.Instance.TriggerFeedingTask();
                     break;
                 case ScheduleTaskType.GeneratorFailure:

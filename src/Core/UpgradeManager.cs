@@ -50,6 +50,7 @@ namespace Project.Core
         [SerializeField] private ItemDataSO ammoItemData;
 
         private float basePlayerWalkSpeed = 4.5f;
+        private int baseInventorySlots = 4;
         private AudioSource audioSource;
         private AudioClip purchaseChimeClip;
 
@@ -79,6 +80,12 @@ namespace Project.Core
             if (player != null)
             {
                 basePlayerWalkSpeed = player.WalkSpeed;
+            }
+
+            // Cache the inventory capacity before any rig tier is applied
+            if (InventoryManager.Instance != null)
+            {
+                baseInventorySlots = InventoryManager.Instance.MaxSlots;
             }
 
             ApplyAllActiveUpgrades();
@@ -209,9 +216,9 @@ namespace Project.Core
                 case UPGRADE_RIG:
                     if (InventoryManager.Instance != null)
                     {
-                        // Adds one slot per call, and ApplyAllActiveUpgrades calls this again on
-                        // each shift start for any tier above 0, adding another slot each time.
-                        InventoryManager.Instance.ExpandMaxSlots(1);
+                        // Expands only up to the base capacity plus the tier, so reapplying the same
+                        // tier adds nothing; tier 2 gives 4 + 2 = 6.
+                        InventoryManager.Instance.ExpandMaxSlots(baseInventorySlots + upg.currentTier - InventoryManager.Instance.MaxSlots);
                         Debug.Log($"[UPGRADE] Inventory capacity expanded to {InventoryManager.Instance.MaxSlots} slots.");
                     }
                     break;
@@ -220,8 +227,8 @@ namespace Project.Core
                     var scanner = FindFirstObjectByType<PlayerUVScanner>();
                     if (scanner != null)
                     {
-                        scanner.ScanRange = 5.0f + 1.8f * upg.currentTier;
-                        scanner.ScanRadius = 0.6f + 0.25f * upg.currentTier;
+                        scanner.ScanRange = 6.0f + 1.8f * upg.currentTier;
+                        scanner.ScanRadius = 0.85f + 0.25f * upg.currentTier;
                         Debug.Log($"[UPGRADE] UV Scanner reach expanded to {scanner.ScanRange:F1}m (Tier {upg.currentTier})");
                     }
                     break;
@@ -249,14 +256,14 @@ namespace Project.Core
         }
 
         /// <summary>
-        /// Reapplies each owned upgrade, because effects live on other objects; repeatable ammo
-        /// also runs again here on each shift start.
+        /// Reapplies each owned upgrade, because effects live on other objects; repeatable ammo is
+        /// delivered on purchase only, so it is skipped here.
         /// </summary>
         public void ApplyAllActiveUpgrades()
         {
             for (int i = 0; i < upgrades.Count; i++)
             {
-                if (upgrades[i].currentTier > 0)
+                if (upgrades[i].currentTier > 0 && !upgrades[i].isRepeatable)
                 {
                     ApplyUpgradeDirectly(upgrades[i]);
                 }

@@ -148,7 +148,7 @@ namespace Project.Creature
             // Merkezi hata entegrasyonu
             if (ErrorManager.Instance != null)
             {
-                ErrorManager.Instance.AddError(ErrorManager.ErrorCode.CreaturePresence, "Acik kapi nedeniyle tesise yaratin sizdi!");
+                ErrorManager.Instance.AddError(1, "Acik kapi nedeniyle tesise yaratin sizdi!");
             }
 
             // The creature is spawned even when the prefab has no CreatureController, but in that

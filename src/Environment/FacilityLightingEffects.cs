@@ -52,7 +52,7 @@ namespace Project.Environment
         /// </summary>
         private void InitializeLights()
         {
-            SetNormalLightsState(true, 0f);
+            SetNormalLightsState(true, normalIntensity);
             SetEmergencyLightsState(false, 0f);
         }
 
@@ -203,9 +203,10 @@ namespace Project.Environment
         /// </summary>
         private IEnumerator TransitionToNormalRoutine()
         {
-            // Red lights turn off at once, before the normal lights start fading back in from
-            // zero.
+            // Red lights turn off at once, and the normal lights are switched back on at zero so
+            // the fade below is seen.
             SetEmergencyLightsState(false, 0f);
+            SetNormalLightsState(true, 0f);
 
             float elapsed = 0f;
             float duration = 1f; // Normal floresan ışıkların yanma süresi
@@ -226,8 +227,7 @@ namespace Project.Environment
                 yield return null;
             }
 
-            // Final set pins exact normal intensity and re-enables the lights, which the emergency
-            // routine had disabled.
+            // Final set pins exact normal intensity.
             SetNormalLightsState(true, normalIntensity);
         }
 

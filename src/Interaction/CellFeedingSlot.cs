@@ -97,10 +97,10 @@ namespace Project.Interaction
 
             if (InventoryManager.Instance != null && InventoryManager.Instance.HasItem(ItemType.Food))
             {
-                // Shows 3 if no usage manager exists, and the prompt always shows 3 as the
-                // maximum.
+                // Shows 3/3 if no usage manager exists.
                 int rations = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.FoodRationsInCrate : 3;
-                return $"E - Deposit Food Ration [Rations: {rations}/3 | Deadline: {feedingTask.FormattedDeadline}]";
+                int maxRations = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxFoodRations : 3;
+                return $"E - Deposit Food Ration [Rations: {rations}/{maxRations} | Deadline: {feedingTask.FormattedDeadline}]";
             }
             else
             {
@@ -146,7 +146,8 @@ namespace Project.Interaction
                 UpdateVisualFeedback();
 
                 int rations = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.FoodRationsInCrate : 0;
-                Debug.Log($"<color=#55ff55>[CELL FEEDING] Erzak teslim edildi. Yaratik beslendi. (Kolide Kalan: {rations}/3)</color>");
+                int maxRations = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxFoodRations : 3;
+                Debug.Log($"<color=#55ff55>[CELL FEEDING] Erzak teslim edildi. Yaratik beslendi. (Kolide Kalan: {rations}/{maxRations})</color>");
             }
         }
 

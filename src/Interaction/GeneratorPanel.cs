@@ -108,8 +108,9 @@ namespace Project.Interaction
                 // Without an ItemUsageManager the prompt shows a full 3/3 at 100%, as if the tool
                 // were unused.
                 int currentUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolUsesRemaining : 3;
+                int maxUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxToolUses : 3;
                 int durabilityPercent = ItemUsageManager.Instance != null ? Mathf.RoundToInt(ItemUsageManager.Instance.ToolDurabilityPercent * 100f) : 100;
-                return $"E - Repair Generator [Tool Condition: {currentUses}/3 ({durabilityPercent}%) | Deadline: {generatorTask.FormattedDeadline}]";
+                return $"E - Repair Generator [Tool Condition: {currentUses}/{maxUses} ({durabilityPercent}%) | Deadline: {generatorTask.FormattedDeadline}]";
             }
             else
             {
@@ -154,7 +155,8 @@ namespace Project.Interaction
                 // Falls back to 0 when no ItemUsageManager exists, because the tool item was
                 // removed outright in that case.
                 int usesLeft = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolUsesRemaining : 0;
-                Debug.Log($"<color=#55ff55>[GENERATOR PANEL] Jenerator tamir edildi. (Alet Kalan Kullanim: {usesLeft}/3)</color>");
+                int maxUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxToolUses : 3;
+                Debug.Log($"<color=#55ff55>[GENERATOR PANEL] Jenerator tamir edildi. (Alet Kalan Kullanim: {usesLeft}/{maxUses})</color>");
             }
         }
 

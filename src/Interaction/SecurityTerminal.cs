@@ -25,6 +25,7 @@ namespace Project.Interaction
         [SerializeField] private bool useDiegeticDisplay = true;
 
         private bool isAccessing = false;
+        private bool openedThisFrame = false;
         private FirstPersonController cachedPlayerController;
         private Vector2 scrollPosition;
 
@@ -71,8 +72,6 @@ namespace Project.Interaction
 
         public void Interact(GameObject interactor)
         {
-            // Unlike the badge, there is no open-frame guard here; whether the same E press can
-            // close the terminal depends on script order.
             if (isAccessing) return;
 
             cachedPlayerController = interactor.GetComponent<FirstPersonController>();
@@ -87,6 +86,9 @@ namespace Project.Interaction
         private void OpenTerminal()
         {
             isAccessing = true;
+            // Stops the same frame's E press, which opened the terminal, from also closing it in
+            // Update.
+            openedThisFrame = true;
             ActiveTerminal = this;
 
             if (cachedPlayerController != null)
@@ -125,6 +127,12 @@ namespace Project.Interaction
         private void Update()
         {
             if (!isAccessing) return;
+
+            if (openedThisFrame)
+            {
+                openedThisFrame = false;
+                return;
+            }
 
             if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.E))
             {

@@ -58,8 +58,9 @@ namespace Project.Level
                 DestroyImmediate(transform.GetChild(0).gameObject);
             }
 
-            // The origin is applied to this transform before any child is created.
-            transform.position = buildOrigin;
+            // Children are placed by world coordinates around the world origin, so this transform
+            // stays there while building and is moved to the origin afterwards, taking them along.
+            transform.position = Vector3.zero;
             InitializeMaterials();
 
             // ===================================================================
@@ -95,6 +96,8 @@ namespace Project.Level
             connectorsRoot.transform.SetParent(transform, false);
             BuildConnectors(connectorsRoot.transform);
 
+            transform.position = buildOrigin;
+
             Debug.Log($"<color=#55ff55>[FACILITY MAP BUILDER]</color> Çizimdeki mimari plana uygun harita '{name}' altında Vector3({buildOrigin.x}, {buildOrigin.y}, {buildOrigin.z}) konumunda eksiksiz oluşturuldu!");
         }
 
@@ -114,6 +117,8 @@ namespace Project.Level
             doorMat = CreateColoredMaterial(urpLitShader, doorColor);
             lockedDoorMat = CreateColoredMaterial(urpLitShader, lockedDoorColor);
             genMat = CreateColoredMaterial(urpLitShader, generatorColor);
+            ceilingColorMat = CreateColoredMaterial(urpLitShader, ceilingColor);
+            cellColorMat = CreateColoredMaterial(urpLitShader, cellColor);
         }
 
         private Material CreateColoredMaterial(Shader s, Color c)
@@ -237,8 +242,10 @@ namespace Project.Level
             CreateBox(parent, $"Cell_Lintel_{cellIndex}", new Vector3(cx, y + wallH - 0.4f, zFront), new Vector3(2.4f, 0.8f, 0.35f), Quaternion.identity, wallMat);
             
             // Passage bars spanning central opening
-            for (float rx = cx - 0.9f; rx <= cx + 0.9f; rx += 0.45f)
+            // Counted by an integer so rounding cannot drop the last of the five bars.
+            for (int bar = 0; bar < 5; bar++)
             {
+                float rx = cx - 0.9f + bar * 0.45f;
                 // The cylinder primitive is 2 units tall, so a Y scale of 1.3 makes a 2.6 bar from
                 // the floor to y + 2.6. That stops just under the lintel, whose bottom is at wallH
                 // - 0.8 = 2.8 for a 3.6 cell.
@@ -579,7 +586,7 @@ namespace Project.Level
         }
 
         // Styled helpers
-        private Material ceilingColorMat => floorMat;
-        private Material cellColorMat => wallMat;
+        private Material ceilingColorMat;
+        private Material cellColorMat;
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 using Project.Core;
 using Project.NPC;
 using Project.Checkpoint;
@@ -167,6 +166,18 @@ namespace Project.Sandbox
 
         private void OnGUI()
         {
+            if (DebugController.Instance == null || !DebugController.Instance.ShowDebugPanels) return;
+
+            GUILayout.BeginArea(new Rect(22f, 190f, 300f, 260f), GUI.skin.box);
+            GUILayout.Label("<b>CHECKPOINT TEST SPAWNS</b>");
+            if (GUILayout.Button("Spawn Valid NPC (Marcus Vance)")) SpawnTestNPC(0);
+            if (GUILayout.Button("Spawn Forged ID No (MNT-999)")) SpawnTestNPC(1);
+            if (GUILayout.Button("Spawn Forged Name (Travis Scott)")) SpawnTestNPC(2);
+            if (GUILayout.Button("Spawn Logistics NPC (Elena Rostova)")) SpawnTestNPC(3);
+            if (GUILayout.Button("Spawn Test Scientist")) SpawnTestScientist();
+            if (GUILayout.Button("Spawn Test Skinwalker")) SpawnTestSkinwalker();
+            GUILayout.Label($"<b>Last Evaluation:</b> {lastEvaluationLog}");
+            GUILayout.EndArea();
         }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 using Project.Core;
 using Project.Creature;
 using Project.Player;
@@ -89,6 +88,15 @@ namespace Project.Sandbox
 
         private void OnGUI()
         {
+            if (DebugController.Instance == null || !DebugController.Instance.ShowDebugPanels) return;
+
+            GUILayout.BeginArea(new Rect(22f, 460f, 300f, 150f), GUI.skin.box);
+            GUILayout.Label("<b>CREATURE TESTS</b>");
+            if (GUILayout.Button("Spawn Direct Encounter")) SpawnDirectEncounter();
+            if (GUILayout.Button("Trigger Door Ambush")) TriggerAmbushTest();
+            if (GUILayout.Button("Trigger Door Infiltration")) TriggerInfiltrationTest();
+            GUILayout.Label($"<b>Player Health:</b> {(cachedPlayerHealth != null ? cachedPlayerHealth.CurrentHealth.ToString("F0") : "N/A")}");
+            GUILayout.EndArea();
         }
     }
 }

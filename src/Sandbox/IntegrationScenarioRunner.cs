@@ -330,6 +330,14 @@ namespace Project.Sandbox
 
         private void OnGUI()
         {
+            if (DebugController.Instance == null || !DebugController.Instance.ShowDebugPanels) return;
+
+            GUILayout.BeginArea(new Rect(Screen.width - 322f, 290f, 300f, 200f), GUI.skin.box);
+            GUILayout.Label("<b>INTEGRATION SCENARIO</b>");
+            if (GUILayout.Button("Run Integration Scenario")) StartIntegrationScenario();
+            GUILayout.Label($"<b>Step:</b> {currentStep}");
+            GUILayout.Label($"<b>Objective:</b> {currentObjective}");
+            GUILayout.EndArea();
         }
     }
 }

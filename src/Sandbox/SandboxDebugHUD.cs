@@ -22,6 +22,14 @@ namespace Project.Sandbox
 
         private void OnGUI()
         {
+            if (DebugController.Instance == null || !DebugController.Instance.ShowDebugPanels) return;
+
+            GUILayout.BeginArea(new Rect(22f, 70f, 300f, 110f), GUI.skin.box);
+            GUILayout.Label("<b>SANDBOX DEBUG HUD</b>");
+            GUILayout.Label($"<b>State:</b> {(gameManager != null ? gameManager.CurrentState.ToString() : "N/A")}");
+            GUILayout.Label($"<b>Day:</b> {(dayManager != null ? dayManager.CurrentDay.ToString() : "N/A")}");
+            GUILayout.Label($"<b>Clock:</b> {(timeManager != null ? timeManager.FormattedTime : "N/A")}");
+            GUILayout.EndArea();
         }
     }
 }

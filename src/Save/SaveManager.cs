@@ -384,6 +384,7 @@ namespace Project.Save
                 InventoryManager.Instance.RemoveItemByType(ItemType.GeneratorTool);
                 InventoryManager.Instance.RemoveItemByType(ItemType.Shotgun);
                 InventoryManager.Instance.RemoveItemByType(ItemType.UVDetector);
+                InventoryManager.Instance.RemoveItemByType(ItemType.Ammo);
             }
         }
 

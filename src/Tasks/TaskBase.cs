@@ -17,7 +17,7 @@ namespace Project.Tasks
         [SerializeField, TextArea(2, 3)] private string taskDescription = "Task details...";
         
         [Header("Runtime State")]
-        [SerializeField] protected TaskState currentState = TaskState.Idle;
+        [SerializeField] protected TaskState currentState = TaskState.Inactive;
         
         [Header("Penalty Settings")]
         [Tooltip("How many error lights are added if this task fails.")]

@@ -148,11 +148,15 @@ namespace Project.Tasks
 
         #region Debug
 
-        /// <summary>
-        /// Left empty, so DrawTaskStatus is never called from here.
-        /// </summary>
         private void OnGUI()
         {
+            if (DebugController.Instance == null || !DebugController.Instance.ShowDebugPanels) return;
+
+            GUILayout.BeginArea(new Rect(Screen.width - 322f, 150f, 300f, 120f), GUI.skin.box);
+            GUILayout.Label("<b>FACILITY TASKS</b>");
+            DrawTaskStatus(feedingTask, "Feeding");
+            DrawTaskStatus(generatorTask, "Generator");
+            GUILayout.EndArea();
         }
 
         private void DrawTaskStatus(TaskBase task, string label)
@@ -163,7 +167,7 @@ namespace Project.Tasks
                 return;
             }
 
-            // Any state without its own case, such as Idle, is shown in grey.
+            // Any state without its own case, such as Inactive, is shown in grey.
             string statusColor = task.CurrentState switch
             {
                 TaskState.Active => "#ffff55",

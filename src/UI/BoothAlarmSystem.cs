@@ -286,15 +286,17 @@ namespace Project.UI
             // 44100 * 2.4 gives 105840 samples.
             int sampleCount = Mathf.FloorToInt(sampleRate * durationSeconds);
             float[] data = new float[sampleCount];
+            float phase = 0f;
 
             for (int i = 0; i < sampleCount; i++)
             {
                 float t = i / (float)sampleRate;
                 // Sweeping oscillator between 150Hz and 850Hz
                 float sweepFreq = 500.0f + 350.0f * Mathf.Sin(t * Mathf.PI * 3.0f); // 1.5Hz sweep cycle
-                // Because t multiplies a time-varying frequency, the heard pitch sweeps wider than
-                // the 150 to 850 Hz range.
-                float sq = Mathf.Sign(Mathf.Sin(2.0f * Mathf.PI * sweepFreq * t));
+                // The phase is accumulated sample by sample, so the heard pitch follows sweepFreq
+                // and stays within 150 to 850 Hz.
+                phase = (phase + 2.0f * Mathf.PI * sweepFreq / sampleRate) % (2.0f * Mathf.PI);
+                float sq = Mathf.Sign(Mathf.Sin(phase));
                 data[i] = sq * 0.35f;
             }
 
@@ -312,9 +314,10 @@ namespace Project.UI
 
             float panelW = 260f;
             float panelH = 70f;
-            // Anchors the panel 25 px from the right screen edge.
+            // Anchors the panel 25 px from the right screen edge, below the HUD's credits panel
+            // (18 to 54 px).
             float panelX = Screen.width - panelW - 25f;
-            float panelY = 20f;
+            float panelY = 62f;
 
             // Draw sleek dark box
             GUI.color = new Color(0.12f, 0.12f, 0.14f, 0.92f);

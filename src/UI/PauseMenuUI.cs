@@ -128,9 +128,20 @@ namespace Project.UI
 
         private void HandleGameStateChanged(GameState previousState, GameState newState)
         {
+            // Scaled time stops while paused, so creatures, visitors and the player stand still;
+            // leaving the pause restores it.
+            if (newState == GameState.Paused)
+            {
+                Time.timeScale = 0f;
+            }
+            else if (previousState == GameState.Paused)
+            {
+                Time.timeScale = 1f;
+            }
+
             // The cursor is freed for every non-playing state and not just Paused, because the
-            // evening and game-over screens need the mouse too.
-            if (newState == GameState.Paused || newState == GameState.Evening || newState == GameState.GameOver)
+            // shift report and game-over screens need the mouse too.
+            if (newState == GameState.Paused || newState == GameState.ShiftEnded || newState == GameState.GameOver)
             {
                 UnlockCursor();
             }

@@ -505,15 +505,17 @@ namespace Project.UI
                 else if (selectedData.ItemType == ItemType.Food)
                 {
                     int foodLeft = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.FoodRationsInCrate : 3;
+                    int maxFood = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxFoodRations : 3;
                     descStyle.normal.textColor = phosphorGreen;
-                    GUI.Label(new Rect(descX, descY + 2f, descWidth, 20f), $"EQUIPPED: FOOD CRATE // {foodLeft}/3 RATIONS REMAINING  [G: DROP]", descStyle);
+                    GUI.Label(new Rect(descX, descY + 2f, descWidth, 20f), $"EQUIPPED: FOOD CRATE // {foodLeft}/{maxFood} RATIONS REMAINING  [G: DROP]", descStyle);
                 }
                 else if (selectedData.ItemType == ItemType.GeneratorTool)
                 {
                     int toolUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolUsesRemaining : 3;
+                    int maxToolUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxToolUses : 3;
                     float durabilityPct = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolDurabilityPercent : 1f;
                     descStyle.normal.textColor = phosphorGreen;
-                    GUI.Label(new Rect(descX, descY + 2f, descWidth, 20f), $"EQUIPPED: MAINTENANCE TOOL // {toolUses}/3 USES ({(durabilityPct * 100f):F0}%)  [G: DROP]", descStyle);
+                    GUI.Label(new Rect(descX, descY + 2f, descWidth, 20f), $"EQUIPPED: MAINTENANCE TOOL // {toolUses}/{maxToolUses} USES ({(durabilityPct * 100f):F0}%)  [G: DROP]", descStyle);
 
                     float barW = 180f;
                     float barH = 7f;
@@ -581,19 +583,20 @@ namespace Project.UI
                     if (itemData.ItemType == ItemType.Shotgun)
                     {
                         int hits = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.CurrentShotgunAmmo : 2;
-                        // The slot shows a fixed maximum of 2 shells, unlike the held-item line,
-                        // which reads MaxShotgunAmmo.
-                        dName = $"Shotgun\n[{hits}/2]";
+                        int maxHits = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxShotgunAmmo : 2;
+                        dName = $"Shotgun\n[{hits}/{maxHits}]";
                     }
                     else if (itemData.ItemType == ItemType.Food)
                     {
                         int foodLeft = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.FoodRationsInCrate : 3;
-                        dName = $"Food\n[{foodLeft}/3]";
+                        int maxFood = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxFoodRations : 3;
+                        dName = $"Food\n[{foodLeft}/{maxFood}]";
                     }
                     else if (itemData.ItemType == ItemType.GeneratorTool)
                     {
                         int tool = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolUsesRemaining : 3;
-                        dName = $"Tools\n[{tool}/3]";
+                        int maxTool = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxToolUses : 3;
+                        dName = $"Tools\n[{tool}/{maxTool}]";
                     }
                     else if (dName.Length > 12)
                     {
@@ -626,7 +629,7 @@ namespace Project.UI
             float currentHealth = playerHealth.CurrentHealth;
             float maxHealth = playerHealth.MaxHealth;
             // Clamped so overheal or negative health keeps the bar inside its box; the label
-            // prints raw CurrentHealth followed by a percent sign.
+            // prints the same percentage.
             float healthPercent = Mathf.Clamp01(currentHealth / maxHealth);
 
             float hudWidth = 190f;
@@ -644,7 +647,7 @@ namespace Project.UI
             Color barColor = healthPercent > 0.65f ? phosphorGreen : (healthPercent > 0.35f ? amberWarning : Color.red);
 
             healthTextStyle.normal.textColor = barColor;
-            GUI.Label(new Rect(paddingX + 10f, baseY + 6f, hudWidth - 20f, 18f), $"VITALS // {condition} ({currentHealth:F0}%)", healthTextStyle);
+            GUI.Label(new Rect(paddingX + 10f, baseY + 6f, hudWidth - 20f, 18f), $"VITALS // {condition} ({healthPercent * 100f:F0}%)", healthTextStyle);
 
             float barBoxX = paddingX + 10f;
             float barBoxY = baseY + 28f;
