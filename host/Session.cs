@@ -65,6 +65,10 @@ namespace Host
                     StandIn.MouseMove(Number(delta[0]), delta.Length > 1 ? Number(delta[1]) : 0f);
                     StandIn.Frame();
                     break;
+                case "scroll":
+                    StandIn.Scroll(Number(arg));
+                    StandIn.Frame();
+                    break;
                 case "click":
                     StandIn.Click(arg);
                     StandIn.Frame();
@@ -79,7 +83,7 @@ namespace Host
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"(unknown command \"{parts[0]}\": wait, press, hold, mouse, click, look, screen, quit)");
+                    output.WriteLine($"(unknown command \"{parts[0]}\": wait, press, hold, mouse, scroll, click, look, screen, quit)");
                     break;
             }
 

@@ -208,7 +208,7 @@ namespace Project.Core
 
                 // Uses the active terminal if set, otherwise any terminal in the scene, so both
                 // the checkpoint and the terminal check against the same list.
-                var terminal = SecurityTerminal.ActiveTerminal ?? FindFirstObjectByType<SecurityTerminal>();
+                var terminal = SecurityTerminal.ActiveTerminal != null ? SecurityTerminal.ActiveTerminal : FindFirstObjectByType<SecurityTerminal>();
                 if (terminal != null)
                 {
                     terminal.SetDatabase(targetDB);

@@ -28,7 +28,8 @@ namespace UnityEngine
             GUIRecorder.Begin();
         }
 
-        internal static void EndFrameRecording() => GUIRecorder.End();
+        // True when the pass took the host's click; the frame loop then repaints, as Unity does after an input event.
+        internal static bool EndFrameRecording() => GUIRecorder.End();
     }
 
     // What one frame's GUI drew, and the click the host asked for.
@@ -71,17 +72,18 @@ namespace UnityEngine
             LayoutDepth = 0;
         }
 
-        internal static void End()
+        internal static bool End()
         {
             if (LayoutDepth != 0)
             {
                 Debug.LogError($"GUILayout: Begin/End calls unbalanced in OnGUI ({LayoutDepth} left open)");
                 LayoutDepth = 0;
             }
+            bool clicked = false;
             if (s_Click != null)
             {
-                bool matched = s_ClickFired || UIScreen.ClickButton(s_Click);
-                LastClickMatched = matched;
+                clicked = s_ClickFired || UIScreen.ClickButton(s_Click);
+                LastClickMatched = clicked;
                 s_Click = null;
                 s_ClickTarget = null;
                 s_ClickFired = false;
@@ -98,6 +100,7 @@ namespace UnityEngine
             s_Last = s_Current;
             s_Screen = lines.AsReadOnly();
             s_Current = new List<Entry>();
+            return clicked;
         }
 
         internal static void Reset()

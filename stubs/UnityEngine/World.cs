@@ -354,12 +354,16 @@ namespace UnityEngine
 
             foreach (var mb in behaviours.ToArray()) if (mb.started && Live(mb)) Send(mb, "LateUpdate");
 
-            GUI.BeginFrameRecording();
-            try
+            // A click is an input event: OnGUI handles it, then a repaint pass draws what followed, as in Unity.
+            for (bool clicked = true; clicked;)
             {
-                foreach (var mb in behaviours.ToArray()) if (mb.started && Live(mb)) Send(mb, "OnGUI");
+                GUI.BeginFrameRecording();
+                try
+                {
+                    foreach (var mb in behaviours.ToArray()) if (mb.started && Live(mb)) Send(mb, "OnGUI");
+                }
+                finally { clicked = GUI.EndFrameRecording(); }
             }
-            finally { GUI.EndFrameRecording(); }
 
             ProcessDestroys();
             if (pendingSceneLoad.HasValue)
