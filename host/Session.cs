@@ -120,11 +120,14 @@ namespace Host
 
             Vector3 point = target.position;
 
-            // A first small move tells how far the view turns per unit of mouse motion.
-            float yawBefore = view.transform.eulerAngles.y;
+            // A first small move tells how far the view turns per unit of mouse motion. Turns are read
+            // off the view's root (the body turns, the head only pitches), which camera shake leaves
+            // alone.
+            Transform body = view.transform.root;
+            float yawBefore = body.eulerAngles.y;
             StandIn.MouseMove(1f, 0f);
             StandIn.Frame();
-            float gain = Mathf.DeltaAngle(yawBefore, view.transform.eulerAngles.y);
+            float gain = Mathf.DeltaAngle(yawBefore, body.eulerAngles.y);
             if (Mathf.Abs(gain) < 0.01f)
             {
                 output.WriteLine("(the view does not turn: the cursor is not locked to the game)");
@@ -134,7 +137,7 @@ namespace Host
             for (int i = 0; i < 10; i++)
             {
                 Vector3 direction = point - view.transform.position;
-                float yawError = Mathf.DeltaAngle(view.transform.eulerAngles.y, Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg);
+                float yawError = Mathf.DeltaAngle(body.eulerAngles.y, Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg);
                 float pitchError = Mathf.DeltaAngle(view.transform.eulerAngles.x, -Mathf.Atan2(direction.y, new Vector2(direction.x, direction.z).magnitude) * Mathf.Rad2Deg);
                 if (Mathf.Abs(yawError) < 0.2f && Mathf.Abs(pitchError) < 0.2f) return;
 
