@@ -1,4 +1,6 @@
 using UnityEngine;
+using Project.Interaction;
+using Project.Scientist;
 
 namespace Project.Player
 {
@@ -162,6 +164,11 @@ namespace Project.Player
 
         private void HandleCursorToggle()
         {
+            // The Escape that an overlay uses to close is left to it, so its cursor lock stays.
+            if (ScientistDialogueUI.IsOpen || ScientistDialogueUI.JustClosedThisFrame) return;
+            if (SecurityTerminal.IsAnyAccessing || SecurityTerminal.JustClosedThisFrame) return;
+            if (IDCardPhysical.IsAnyInspecting || IDCardPhysical.JustClosedThisFrame) return;
+
             // Press ESC key to toggle cursor lock
             if (Input.GetKeyDown(KeyCode.Escape))
             {

@@ -69,6 +69,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PuttingTheBadgeDownWithEscapeKeepsTheViewTurning()
+        {
+            using var play = new Play();
+            play.Do("wait 4", "look Desk_IDCard", "press E", "press Escape");
+            Transform player = GameObject.FindGameObjectWithTag("Player").transform;
+            float yaw = player.eulerAngles.y;
+            Assert.DoesNotContain("the view does not turn", play.Do("mouse 20 0"));
+            Assert.Equal(40f, Mathf.DeltaAngle(yaw, player.eulerAngles.y), 1);
+        }
+
+        [Fact]
         public void AnImpostorsAnswerOnALaterVisitIsCountedAsAContradiction()
         {
             using var play = new Play();
