@@ -65,6 +65,19 @@ namespace Project.Campaign
             CreateTextures();
         }
 
+        /// <summary>
+        /// Loading a save from anywhere takes the ending screen down.
+        /// </summary>
+        private void Start()
+        {
+            if (SaveManager.Instance != null) SaveManager.Instance.OnGameLoaded += HandleGameLoaded;
+        }
+
+        private void HandleGameLoaded(SaveData data)
+        {
+            isEndingVisible = false;
+        }
+
         private void CreateTextures()
         {
             // A tiny texture is enough because DrawTexture stretches it over the whole target
@@ -84,6 +97,7 @@ namespace Project.Campaign
         /// </summary>
         private void OnDestroy()
         {
+            if (SaveManager.Instance != null) SaveManager.Instance.OnGameLoaded -= HandleGameLoaded;
             if (overlayTex != null) Destroy(overlayTex);
             if (panelTex != null) Destroy(panelTex);
         }

@@ -64,6 +64,13 @@ namespace Project.Player
             }
         }
 
+        public void RestoreFullHealth()
+        {
+            isDead = false;
+            currentHealth = maxHealth;
+            OnHealthChanged?.Invoke(currentHealth);
+        }
+
         private void HandleHealthRegeneration()
         {
             // Returning at full health avoids firing OnHealthChanged every frame.

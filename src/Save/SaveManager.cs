@@ -5,6 +5,8 @@ using UnityEngine;
 using Project.Core;
 using Project.Data;
 using Project.Inventory;
+using Project.Player;
+using Project.Creature;
 using Project.Scientist;
 
 namespace Project.Save
@@ -144,6 +146,8 @@ namespace Project.Save
 
         private void HandleShiftEndedAutoSave(int dayNumber)
         {
+            // A shift ended on maximum strikes is not saved, so a reload returns to the last good save.
+            if (ErrorManager.Instance != null && ErrorManager.Instance.HasReachedMaxErrors) return;
             Debug.Log($"[SAVE SYSTEM] Shift {dayNumber} ended. Triggering automatic campaign save...");
             SaveGame();
         }
@@ -358,6 +362,14 @@ namespace Project.Save
                 {
                     // Runs last, and replaces all interview memory with the saved set.
                     ScientistSystem.Instance.ImportRuntimeStates(data.scientistStates);
+                }
+
+                // 6. The guard is back at full health, and no creature from before the load is left.
+                PlayerHealth playerHealth = FindFirstObjectByType<PlayerHealth>();
+                if (playerHealth != null) playerHealth.RestoreFullHealth();
+                foreach (CreatureController creature in FindObjectsByType<CreatureController>(FindObjectsSortMode.None))
+                {
+                    Destroy(creature.gameObject);
                 }
 
                 Debug.Log($"<color=#55ff55>[SAVE SYSTEM] Campaign loaded successfully! Day: {data.currentDay} | Tokens: {data.tokens}</color>");

@@ -88,6 +88,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReloadingAfterATerminationGivesTheLastGoodSaveAndTakesTheEndingDown()
+        {
+            using var play = new Play();
+            play.Do("wait 1", "press Escape", "click SAVE SHIFT", "click RESUME SHIFT", "wait 152");
+            Assert.True(ErrorManager.Instance.HasReachedMaxErrors);
+            Assert.True(CampaignEndingUI.Instance.IsEndingVisible);
+            play.Do("click SON KAYDI YUKLE");
+            Assert.False(CampaignEndingUI.Instance.IsEndingVisible);
+            Assert.Equal(0, ErrorManager.Instance.CurrentErrors);
+            Assert.Equal(GameState.ShiftActive, GameManager.Instance.CurrentState);
+            Assert.Contains("Total: 1/3", play.Do("wait 60"));
+        }
+
+        [Fact]
+        public void ReloadingAfterDeathBringsTheGuardBackAndClearsTheCreature()
+        {
+            using var play = new Play();
+            play.Do("wait 1", "press Escape", "click SAVE SHIFT", "click RESUME SHIFT", "look Security_Door", "press E", "wait 13");
+            PlayerHealth health = Play.Find<PlayerHealth>();
+            Assert.True(health.IsDead);
+            play.Do("press Alpha2", "wait 0.1");
+            Assert.False(health.IsDead);
+            Assert.Contains("VITALS // NORMAL (100%)", play.Screen);
+            Assert.Null(Play.Find<Project.Creature.CreatureController>());
+            Assert.Contains("[PLAYER HIT]", play.Do("look Security_Door", "press E", "wait 3", "look Security_Door", "press E", "wait 13"));
+        }
+
+        [Fact]
         public void ASaveLoadedIntoAFreshSceneRestoresTheCampaign()
         {
             using var play = new Play();
