@@ -74,6 +74,13 @@ namespace Host
                     StandIn.Frame();
                     if (!StandIn.LastClickMatched) output.WriteLine($"(no button \"{arg}\" on screen)");
                     break;
+                case "slide":
+                    string[] slide = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    int slider = int.TryParse(slide.Length > 0 ? slide[0] : string.Empty, out int n) ? n : 0;
+                    StandIn.Slide(slider, slide.Length > 1 ? Number(slide[1]) : 0f);
+                    StandIn.Frame();
+                    if (!StandIn.LastSlideMatched) output.WriteLine($"(no slider {slider} on screen)");
+                    break;
                 case "look":
                     Look(arg);
                     break;
@@ -83,7 +90,7 @@ namespace Host
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine($"(unknown command \"{parts[0]}\": wait, press, hold, mouse, scroll, click, look, screen, quit)");
+                    output.WriteLine($"(unknown command \"{parts[0]}\": wait, press, hold, mouse, scroll, click, slide, look, screen, quit)");
                     break;
             }
 

@@ -51,6 +51,12 @@ namespace Project.Player
             set => walkSpeed = value;
         }
 
+        public float MouseSensitivity
+        {
+            get => mouseSensitivity;
+            set => mouseSensitivity = value;
+        }
+
         public Transform CameraTransform => cameraTransform;
 
         private void Awake()

@@ -31,6 +31,7 @@ namespace Project.UI
 
         // Cached Dependencies
         private GameManager gameManager;
+        private Player.FirstPersonController playerController;
 
         // Cached textures to avoid texture allocation each frame
         private Texture2D overlayTex;
@@ -71,6 +72,10 @@ namespace Project.UI
             {
                 gameManager.OnGameStateChanged += HandleGameStateChanged;
             }
+
+            // The slider starts from the controller's own sensitivity.
+            playerController = UnityEngine.Object.FindFirstObjectByType<Player.FirstPersonController>();
+            if (playerController != null) mouseSensitivity = playerController.MouseSensitivity;
 
             // Lock cursor back into FPS view by default
             LockCursor();
@@ -342,9 +347,9 @@ namespace Project.UI
 
                 // Sensitivity Slider
                 GUILayout.Label($"<b>Mouse Look Sensitivity:</b> {mouseSensitivity:F1}");
-                // The sensitivity is held only in this field, from 0.5 to 5.0, and nothing shown
-                // here sends it to a camera or controller.
+                // From 0.5 to 5.0, handed to the player's controller like the volume above.
                 mouseSensitivity = GUILayout.HorizontalSlider(mouseSensitivity, 0.5f, 5.0f);
+                if (playerController != null) playerController.MouseSensitivity = mouseSensitivity;
 
                 GUILayout.Space(14f);
 

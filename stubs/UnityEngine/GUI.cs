@@ -58,6 +58,12 @@ namespace UnityEngine
         static bool s_ClickFired;
         internal static bool LastClickMatched;
 
+        static int s_SlideIndex;      // pending slide: the Nth slider of the pass, from 1; 0 when none
+        static float s_SlideValue;
+        static bool s_SlideTaken;
+        static int s_SliderCount;
+        internal static bool LastSlideMatched;
+
         internal static IReadOnlyList<string> Screen => s_Screen;
 
         internal static string StripTags(string s) => string.IsNullOrEmpty(s) ? string.Empty : s_Tags.Replace(s, string.Empty);
@@ -70,6 +76,7 @@ namespace UnityEngine
         {
             s_Current = new List<Entry>();
             LayoutDepth = 0;
+            s_SliderCount = 0;
         }
 
         internal static bool End()
@@ -87,6 +94,13 @@ namespace UnityEngine
                 s_Click = null;
                 s_ClickTarget = null;
                 s_ClickFired = false;
+            }
+            if (s_SlideIndex > 0)
+            {
+                clicked |= s_SlideTaken;
+                LastSlideMatched = s_SlideTaken;
+                s_SlideIndex = 0;
+                s_SlideTaken = false;
             }
             UIScreen.AppendTexts(s_Current);
 
@@ -110,6 +124,8 @@ namespace UnityEngine
             s_Screen = Array.Empty<string>();
             s_Click = s_ClickTarget = null;
             s_ClickFired = LastClickMatched = false;
+            s_SlideIndex = s_SliderCount = 0;
+            s_SlideTaken = LastSlideMatched = false;
             LayoutDepth = 0;
         }
 
@@ -167,10 +183,23 @@ namespace UnityEngine
             return value;
         }
 
-        internal static void Slider(float value, float left, float right)
+        internal static void RequestSlide(int index, float value)
         {
+            s_SlideIndex = Math.Max(0, index);
+            s_SlideValue = value;
+            s_SlideTaken = LastSlideMatched = false;
+        }
+
+        internal static float Slider(float value, float left, float right)
+        {
+            if (++s_SliderCount == s_SlideIndex && !s_SlideTaken && GUI.enabled)
+            {
+                value = Mathf.Clamp(s_SlideValue, Math.Min(left, right), Math.Max(left, right));
+                s_SlideTaken = true;
+            }
             var ci = System.Globalization.CultureInfo.InvariantCulture;
             Add(Kind.Slider, string.Empty, string.Format(ci, "slider {0:0.###} ({1:0.###}..{2:0.###})", value, left, right), false);
+            return value;
         }
     }
 
@@ -185,6 +214,12 @@ namespace UnityEngine
 
         // stand-in only: after the frame that followed Click, whether the click reached a button.
         public static bool LastClickMatched => GUIRecorder.LastClickMatched;
+
+        // stand-in only: the next frame's Nth IMGUI slider (from 1, in screen order) returns VALUE, clamped to its range.
+        public static void Slide(int index, float value) => GUIRecorder.RequestSlide(index, value);
+
+        // stand-in only: after the frame that followed Slide, whether that slider was drawn.
+        public static bool LastSlideMatched => GUIRecorder.LastSlideMatched;
 
         static partial void OnReset()
         {

@@ -23,9 +23,6 @@ namespace UnityEngine
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUIRecorder.Toggle(value, text);
 
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
-        {
-            GUIRecorder.Slider(value, leftValue, rightValue);
-            return value;
-        }
+            => GUIRecorder.Slider(value, leftValue, rightValue);
     }
 }

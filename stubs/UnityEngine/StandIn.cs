@@ -50,6 +50,7 @@ namespace UnityEngine
             Time.Reset();
             Cursor.lockState = CursorLockMode.None;
             Cursor.visible = true;
+            AudioListener.volume = 1f;
             QuitRequested = false;
             Log.Clear();
             Sounds.Clear();

@@ -47,6 +47,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSettingsSlidersSetTheVolumeAndTheLookSensitivity()
+        {
+            using var play = new Play();
+            Transform player = GameObject.FindGameObjectWithTag("Player").transform;
+            float yaw = player.eulerAngles.y;
+            play.Do("mouse 10 0");
+            float turnBefore = Mathf.DeltaAngle(yaw, player.eulerAngles.y);
+            play.Do("press Escape", "click AUDIO & CONTROL SETTINGS", "slide 2 5", "slide 1 0.5");
+            Assert.Contains("Master Volume: %50", play.Screen);
+            Assert.Contains("Mouse Look Sensitivity: 5.0", play.Screen);
+            play.Do("click BACK TO PAUSE MENU", "click RESUME SHIFT");
+            yaw = player.eulerAngles.y;
+            play.Do("mouse 10 0");
+            Assert.True(Mathf.DeltaAngle(yaw, player.eulerAngles.y) > turnBefore);
+        }
+
+        [Fact]
         public void TheShiftReportTalliesTheShiftAndStartsTheNextOne()
         {
             using var play = new Play();
