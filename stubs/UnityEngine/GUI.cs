@@ -192,7 +192,7 @@ namespace UnityEngine
 
         internal static float Slider(float value, float left, float right)
         {
-            if (++s_SliderCount == s_SlideIndex && !s_SlideTaken && GUI.enabled)
+            if (++s_SliderCount == s_SlideIndex && GUI.enabled)
             {
                 value = Mathf.Clamp(s_SlideValue, Math.Min(left, right), Math.Max(left, right));
                 s_SlideTaken = true;
