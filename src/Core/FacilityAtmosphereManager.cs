@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Project.Tasks;
 
 namespace Project.Core
@@ -16,7 +17,7 @@ namespace Project.Core
     public class FacilityAtmosphereManager : MonoBehaviour
     {
         /// <summary>
-        /// Single live instance; created automatically after the first scene load if none exists.
+        /// Single live instance; created automatically after each scene load if none exists.
         /// </summary>
         public static FacilityAtmosphereManager Instance { get; private set; }
 
@@ -46,14 +47,19 @@ namespace Project.Core
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
         private static void EnsureInstance()
         {
-            // Runs once after the first scene has loaded, and builds a manager only if the scene
+            // Runs once after the first scene has loaded, and again through sceneLoaded after every
+            // later one, since the manager goes with its scene; builds a manager only if the scene
             // had none.
+            SceneManager.sceneLoaded -= HandleSceneLoaded;
+            SceneManager.sceneLoaded += HandleSceneLoaded;
             if (Instance == null && FindFirstObjectByType<FacilityAtmosphereManager>() == null)
             {
                 GameObject obj = new GameObject("FacilityAtmosphereManager");
                 obj.AddComponent<FacilityAtmosphereManager>();
             }
         }
+
+        private static void HandleSceneLoaded(Scene scene, LoadSceneMode mode) => EnsureInstance();
 
         private void Awake()
         {
@@ -219,6 +225,8 @@ namespace Project.Core
             // Synthesizes a deep, distant monster screech / low pitch cavern rumble at low volume
             AudioClip distantClip = SynthesizeDistantGroan();
             atmosphericSfxSource.PlayOneShot(distantClip, 0.45f);
+            // Each cue makes a new clip, so it is released once it has played.
+            Destroy(distantClip, distantClip.length);
         }
 
         private void HandleTaskStarted(TaskBase task)
@@ -333,6 +341,7 @@ namespace Project.Core
             // 22050 Hz for 2.4 s gives 52920 mono samples.
             int numSamples = (int)(sampleRate * duration);
             float[] data = new float[numSamples];
+            float phase = 0f;
 
             for (int i = 0; i < numSamples; i++)
             {
@@ -344,8 +353,10 @@ namespace Project.Core
                 // Low pitch descending frequency (from 45Hz down to 28Hz)
                 float freq = Mathf.Lerp(45f, 28f, time / duration);
                 
-                // Smooth sine wave base
-                float sine = Mathf.Sin(2f * Mathf.PI * freq * time);
+                // Smooth sine wave base; the phase is accumulated sample by sample, so the heard
+                // pitch follows freq down to 28Hz.
+                phase = (phase + 2f * Mathf.PI * freq / sampleRate) % (2f * Mathf.PI);
+                float sine = Mathf.Sin(phase);
                 
                 // Soft background noise layer (deep breath/cavern sound)
                 float noise = (UnityEngine.Random.value * 2f - 1f) * 0.08f;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Project.Data;
 using Project.NPC;
@@ -185,9 +186,9 @@ namespace Project.Core
             foreach (var db in dbs)
             {
                 if (db == null) continue;
-                // Matches on the asset name, so "Day1" also matches "Day10" or "Day12"; the first
-                // match found wins.
-                if (db.name.Contains($"Day{dayNumber}") || db.name.Contains($"Day {dayNumber}"))
+                // Matches "Day1" or "Day 1" in the asset name when no further digit follows, so
+                // day 1 never takes "Day10" or "Day12"; the first match found wins.
+                if (Regex.IsMatch(db.name, $@"Day ?{dayNumber}(?!\d)"))
                 {
                     targetDB = db;
                     break;

@@ -180,6 +180,14 @@ namespace Project.Core
             if (upg == null) { feedbackMessage = "Invalid upgrade key."; return false; }
             if (upg.IsMaxed) { feedbackMessage = $"<color=#ffff55>{upg.displayName} is already at MAX tier.</color>"; return false; }
 
+            // Ammo is refused before payment when there is no free slot or no item to deliver, so
+            // no tokens are spent for nothing.
+            if (key == UPGRADE_AMMO && (ammoItemData == null || InventoryManager.Instance == null || !InventoryManager.Instance.CanAddItem()))
+            {
+                feedbackMessage = "<color=#ff5555>PURCHASE REJECTED: No free inventory slot for delivery.</color>";
+                return false;
+            }
+
             int cost = upg.CurrentCost;
             // Tokens are spent before the tier rises, so a refused payment leaves the upgrade
             // unchanged.
@@ -236,8 +244,8 @@ namespace Project.Core
                 case UPGRADE_AMMO:
                     if (InventoryManager.Instance != null && ammoItemData != null)
                     {
-                        // Each purchase gives a single TryAddItem call; a full inventory drops it
-                        // after the tokens are spent.
+                        // Each purchase gives a single TryAddItem call; TryPurchase has already
+                        // checked that a slot is free.
                         InventoryManager.Instance.TryAddItem(ammoItemData);
                         Debug.Log("[UPGRADE] Requisitioned shotgun ammunition added to inventory.");
                     }

@@ -1,6 +1,7 @@
 using System;
 using Project.Data;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Project.Inventory
 {
@@ -42,14 +43,19 @@ namespace Project.Inventory
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
         private static void EnsureInstance()
         {
-            // Runs after the first scene loads; it creates a manager only if none exists in the
-            // scene.
+            // Runs after the first scene loads, and again through sceneLoaded after every later
+            // one, since the manager goes with its scene; it creates a manager only if none exists
+            // in the scene.
+            SceneManager.sceneLoaded -= HandleSceneLoaded;
+            SceneManager.sceneLoaded += HandleSceneLoaded;
             if (Instance == null && FindFirstObjectByType<ItemUsageManager>() == null)
             {
                 GameObject managerObj = new GameObject("ItemUsageManager");
                 managerObj.AddComponent<ItemUsageManager>();
             }
         }
+
+        private static void HandleSceneLoaded(Scene scene, LoadSceneMode mode) => EnsureInstance();
 
         private void Awake()
         {

@@ -76,9 +76,16 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
     public static class SceneManager
     {
         internal static int activeIndex;
+
+        // Raised after each SceneManager.LoadScene has built the new scene, before its first Start.
+        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        internal static void RaiseSceneLoaded() => sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
+        internal static void ClearSceneLoaded() => sceneLoaded = null;
 
         public static Scene GetActiveScene() => new Scene { buildIndex = activeIndex, name = "Scene" + activeIndex };
 

@@ -1,10 +1,12 @@
-// Stand-in for the Unity engine: UnityEvent and UnityAction (UnityEngine.Events), the callbacks behind UI.Button.onClick.
+// Stand-in for the Unity engine: UnityEvent and UnityAction (UnityEngine.Events), the callbacks behind UI.Button.onClick
+// and SceneManager.sceneLoaded.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public class UnityEvent

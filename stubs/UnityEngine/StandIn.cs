@@ -46,6 +46,7 @@ namespace UnityEngine
             World.DestroyAll();
             World.pendingSceneLoad = null;
             SceneManagement.SceneManager.activeIndex = 0;
+            SceneManagement.SceneManager.ClearSceneLoaded();
             Input.Clear();
             Time.Reset();
             Cursor.lockState = CursorLockMode.None;
@@ -59,7 +60,8 @@ namespace UnityEngine
 
         static partial void OnReset();
 
-        // stand-in only: runs the [RuntimeInitializeOnLoadMethod(AfterSceneLoad)] methods of the game's assemblies.
+        // stand-in only: runs the [RuntimeInitializeOnLoadMethod(AfterSceneLoad)] methods of the game's assemblies, once after
+        // the first scene is built, as a player start does.
         public static void RunAfterSceneLoad() => World.RunAfterSceneLoad();
 
         // stand-in only: input for the next frame. Mouse buttons are KeyCode.Mouse0..Mouse6.

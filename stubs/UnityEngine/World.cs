@@ -390,7 +390,8 @@ namespace UnityEngine
             DestroyAll();
             Time.timeSinceLevelLoad = 0f;
             StandIn.SceneBuilder?.Invoke();
-            RunAfterSceneLoad();
+            // [RuntimeInitializeOnLoadMethod(AfterSceneLoad)] runs once, after the first scene only (the host's start).
+            SceneManager.RaiseSceneLoaded();
         }
 
         internal static void RunAfterSceneLoad()

@@ -186,6 +186,7 @@ namespace Game.Tests
             Assert.Equal(1, GameManager.Instance.DayManager.CurrentDay);
             Assert.False(CampaignEndingUI.Instance.IsEndingVisible);
             Assert.Contains("DAY 1  //  22:00", play.Screen);
+            Assert.True(ItemUsageManager.Instance != null && FacilityAtmosphereManager.Instance != null);
         }
 
         [Theory]

@@ -80,6 +80,11 @@ namespace Game.Tests
             Assert.Contains("PURCHASE REJECTED: Insufficient Tokens (Need 90 T).", play.Screen);
             Assert.Equal(0, UpgradeManager.Instance.GetUpgrade(UpgradeManager.UPGRADE_RIG).currentTier);
             play.Do("press E");
+
+            play.Do("look Pickup_UVDetector", "press E", "look Pickup_Shotgun", "press E", "look Pickup_FoodRations", "press E");
+            play.Do("look Security_Terminal", "press E", "press Alpha4", "press Keypad4");
+            Assert.Contains("PURCHASE REJECTED: No free inventory slot for delivery.", play.Screen);
+            Assert.Equal(50, EconomyManager.Instance.CurrentTokens);
         }
 
         [Fact]
