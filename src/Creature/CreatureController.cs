@@ -90,6 +90,13 @@ namespace Project.Creature
             FindPlayer();
         }
 
+        private void OnDestroy()
+        {
+            // The clips built in Awake are not freed with the creature, so they are destroyed here.
+            if (detectGrowlClip != null) Destroy(detectGrowlClip);
+            if (attackBiteClip != null) Destroy(attackBiteClip);
+        }
+
         private void FindPlayer()
         {
             GameObject playerObj = GameObject.FindGameObjectWithTag("Player");

@@ -75,6 +75,8 @@ namespace Project.Interaction
 
         private void OnDestroy()
         {
+            // The status light's own material copy goes with the slot.
+            if (statusLightRenderer != null) Destroy(statusLightRenderer.material);
             if (feedingTask != null)
             {
                 feedingTask.OnTaskStarted -= HandleTaskStateChanged;

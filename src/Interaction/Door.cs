@@ -135,7 +135,10 @@ namespace Project.Interaction
                 StopCoroutine(animationCoroutine);
             }
 
-            animationCoroutine = StartCoroutine(AnimateDoor(fromRotation, toRotation));
+            // A duration of zero or less finishes the coroutine inside StartCoroutine, before its
+            // handle could be cleared, so no handle is kept for it.
+            Coroutine started = StartCoroutine(AnimateDoor(fromRotation, toRotation));
+            animationCoroutine = animationDuration > 0f ? started : null;
             // Listeners receive the target state at once, before the animation ends.
             OnDoorStateChanged?.Invoke(isOpen);
         }

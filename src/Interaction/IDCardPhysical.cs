@@ -466,6 +466,8 @@ namespace Project.Interaction
             if (cardBgTexture != null) Destroy(cardBgTexture);
             if (barcodeTexture != null) Destroy(barcodeTexture);
             if (uvStainTexture != null) Destroy(uvStainTexture);
+            if (pickupClip != null) Destroy(pickupClip);
+            if (putdownClip != null) Destroy(putdownClip);
         }
     }
 }

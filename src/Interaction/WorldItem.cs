@@ -132,11 +132,12 @@ namespace Project.Interaction
                 soundData[i] = (tone + noise) * envelope * 0.6f;
             }
 
-            // A new clip is generated on every pickup; PlayClipAtPoint spawns a temporary source
-            // at the position.
+            // A new clip is generated on every pickup and released once played; PlayClipAtPoint
+            // spawns a temporary source at the position.
             AudioClip clip = AudioClip.Create("ItemPickup", sampleCount, 1, sampleRate, false);
             clip.SetData(soundData, 0);
             AudioSource.PlayClipAtPoint(clip, pos, 0.75f);
+            Destroy(clip, clip.length);
         }
     }
 }

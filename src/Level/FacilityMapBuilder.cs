@@ -103,6 +103,12 @@ namespace Project.Level
 
         private void InitializeMaterials()
         {
+            // The previous build's materials are released before a rebuild makes new ones.
+            foreach (Material old in new[] { floorMat, wallMat, metalMat, doorMat, lockedDoorMat, genMat, ceilingColorMat, cellColorMat })
+            {
+                if (old != null) DestroyImmediate(old);
+            }
+
             // If the URP Lit shader is not in the project, the built-in Standard shader is used
             // instead, so materials still get a shader outside URP.
             Shader urpLitShader = Shader.Find("Universal Render Pipeline/Lit");
@@ -124,7 +130,7 @@ namespace Project.Level
         private Material CreateColoredMaterial(Shader s, Color c)
         {
             // Every rebuild creates fresh Material instances; nothing here reuses the ones from
-            // the previous build.
+            // the previous build, which InitializeMaterials has released.
             Material m = new Material(s) { color = c };
             // A low smoothness of 0.15 keeps surfaces matte.
             m.SetFloat("_Smoothness", 0.15f);
@@ -151,7 +157,7 @@ namespace Project.Level
 
             // 3. LABORATORY ENTRY AIRLOCK (AIRLOCK GİRİS (LAB))
             CreateRoomVolume(parent, "Room_Scientist_Lab_Airlock", new Vector3(-7f, yBase, 0f), new Vector3(10f, 0.2f, 8f), ceilingH, false, true, false, true);
-            CreateDoorway(parent, "Door_Airlock_East", new Vector3(-2f, yBase, 0f), Vector3.forward, doorMat, "[1] AIRLOCK DOOR");
+            CreateDoorway(parent, "Door_Airlock_East", new Vector3(-2f, yBase, 0f), Vector3.right, doorMat, "[1] AIRLOCK DOOR");
             CreateRoomSign(parent, "LABORATUVAR GİRİŞ-ÇIKIŞ", new Vector3(-7f, yBase + 2.5f, 0f));
 
             // Central Hub Corridor connecting everything together in the middle
@@ -159,7 +165,7 @@ namespace Project.Level
 
             // 4. NORTH: LOCKED ROOM 3 (ARCHIVE)
             CreateRoomVolume(parent, "Room_Locked_3", new Vector3(3f, yBase, -5f), new Vector3(6f, 0.2f, 6f), ceilingH, false, true, false, false);
-            CreateDoorway(parent, "Locked_Door_3", new Vector3(6f, yBase, -5f), Vector3.forward, lockedDoorMat, "[LOCK 3] ARCHIVE");
+            CreateDoorway(parent, "Locked_Door_3", new Vector3(6f, yBase, -5f), Vector3.right, lockedDoorMat, "[LOCK 3] ARCHIVE");
             CreateRoomSign(parent, "KİLİTLİ ODA 3", new Vector3(3f, yBase + 2.2f, -5f));
 
             // 5. SOUTH: corridor towards the basement stairs
@@ -187,7 +193,7 @@ namespace Project.Level
             CreateBox(parent, "Wall_East_End", new Vector3(50f, yBase + cellHeight * 0.5f, 0f), new Vector3(0.35f, cellHeight, 5f), Quaternion.identity, wallMat);
 
             // KİLİTLİ ODA 1 gate
-            CreateDoorway(parent, "Containment_Master_Gate_Lock1", new Vector3(36f, yBase, 0f), Vector3.forward, lockedDoorMat, "[LOCK 1] SECTOR 4 GATE");
+            CreateDoorway(parent, "Containment_Master_Gate_Lock1", new Vector3(36f, yBase, 0f), Vector3.right, lockedDoorMat, "[LOCK 1] SECTOR 4 GATE");
 
             // 3. NORTH SIDE CONTAINMENT CUBICLES (Three distinct rectangular blocks)
             float[] cellCenters = new float[] { 30f, 38f, 46f };
@@ -272,12 +278,12 @@ namespace Project.Level
 
             // 2. KİLİTLİ DEPO 2 (room connected to basement hallway)
             CreateRoomVolume(parent, "Room_Locked_2", new Vector3(-6f, yBase, -19f), new Vector3(8f, 0.2f, 6f), basementHeight, false, true, false, false);
-            CreateDoorway(parent, "Locked_Door_2", new Vector3(-2f, yBase, -19f), Vector3.forward, lockedDoorMat, "[LOCK 2] SECURE STORAGE");
+            CreateDoorway(parent, "Locked_Door_2", new Vector3(-2f, yBase, -19f), Vector3.right, lockedDoorMat, "[LOCK 2] SECURE STORAGE");
             CreateRoomSign(parent, "KİLİTLİ DEPO 2", new Vector3(-6f, yBase + 2.2f, -19f));
 
             // KİLİTLİ RESTRİCTED COMPARTMENT ("?" locked room)
             CreateRoomVolume(parent, "Room_Locked_Question", new Vector3(9f, yBase, -19f), new Vector3(6f, 0.2f, 6f), basementHeight, false, false, false, true);
-            CreateDoorway(parent, "Locked_Door_Question", new Vector3(6f, yBase, -19f), Vector3.forward, lockedDoorMat, "[LOCK ?] RESTRICTED VAULT");
+            CreateDoorway(parent, "Locked_Door_Question", new Vector3(6f, yBase, -19f), Vector3.right, lockedDoorMat, "[LOCK ?] RESTRICTED VAULT");
 
             // 3. JENERATÖR ODASI & TESİSAT (right side branch)
             CreateCorridor(parent, "Corridor_To_Generator", new Vector3(7.5f, yBase, -12f), new Vector3(9f, 0.2f, 2.8f), basementHeight, true, true);
@@ -497,7 +503,8 @@ namespace Project.Level
             GameObject dRoot = new GameObject(name);
             dRoot.transform.SetParent(parent, false);
             // The root is placed at the door position, but the children below are positioned in
-            // world coordinates independently of it.
+            // world coordinates independently of it; they are laid out for a door facing +Z and
+            // turned to face forward with the root at the end.
             dRoot.transform.position = position;
 
             // Steel Security Door Panels
@@ -513,6 +520,8 @@ namespace Project.Level
                 // At 2.85, the sign sits above the 2.6-tall door panels.
                 CreateRoomSign(dRoot.transform, signLabel, position + Vector3.up * 2.85f);
             }
+
+            dRoot.transform.rotation = Quaternion.LookRotation(forward);
         }
 
         // Helper: Floating sign text placard for room readability
@@ -524,11 +533,13 @@ namespace Project.Level
             signObj.transform.SetParent(parent, false);
             signObj.transform.position = pos;
 
-            // Metal Placard Base
-            CreateBox(signObj.transform, "Placard_Plate", pos, new Vector3(3.2f, 0.55f, 0.08f), Quaternion.identity, metalMat);
+            // Metal Placard Base, set just behind the text so the text stands in front of it
+            CreateBox(signObj.transform, "Placard_Plate", pos + Vector3.forward * 0.05f, new Vector3(3.2f, 0.55f, 0.08f), Quaternion.identity, metalMat);
 
-            // 3D Text
+            // 3D Text, drawn with the built-in font and its material
             TextMesh textComp = signObj.AddComponent<TextMesh>();
+            textComp.font = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf");
+            signObj.GetComponent<MeshRenderer>().material = textComp.font.material;
             textComp.text = text;
             textComp.fontSize = 28;
             textComp.characterSize = 0.07f;

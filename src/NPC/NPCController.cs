@@ -89,6 +89,12 @@ namespace Project.NPC
             }
         }
 
+        private void OnDestroy()
+        {
+            // The badge's own material copy goes with the NPC.
+            if (badgeRenderer != null) Destroy(badgeRenderer.material);
+        }
+
         /// <summary>
         /// Move from Outside -> Glass Booth.
         /// </summary>

@@ -34,6 +34,8 @@ namespace Project.Player
         private float timeSeed;
         private Vector3 initialLocalPos;
         private bool hasInitialPos;
+        private Quaternion restLocalRot;
+        private Quaternion shakenLocalRot;
         private bool isHitStopping;
 
         public float CurrentTrauma => trauma;
@@ -117,6 +119,11 @@ namespace Project.Player
                 hasInitialPos = true;
             }
 
+            // A rotation set by anything else since the last shake frame, such as the pitch
+            // FirstPersonController sets while the cursor is locked, is the new rest rotation;
+            // otherwise the stored one is kept, so the shake never compounds.
+            if (transform.localRotation != shakenLocalRot) restLocalRot = transform.localRotation;
+
             if (trauma > 0f)
             {
                 // Linear trauma decay
@@ -139,14 +146,17 @@ namespace Project.Player
 
                 // Superimpose baseline positioning and rotation smoothly
                 transform.localPosition = initialLocalPos + new Vector3(offsetX, offsetY, offsetZ);
-                // The rotation is multiplied onto the current local rotation instead of replacing
-                // it, so it builds on the pitch FirstPersonController sets each frame.
-                transform.localRotation *= Quaternion.Euler(rotX, rotY, rotZ);
+                // The rotation is laid on the rest rotation instead of replacing it, so it builds
+                // on the pitch FirstPersonController sets each frame.
+                shakenLocalRot = restLocalRot * Quaternion.Euler(rotX, rotY, rotZ);
+                transform.localRotation = shakenLocalRot;
             }
             else
             {
-                // Reset to the local rest position
+                // Reset to the local rest position and rotation
                 transform.localPosition = initialLocalPos;
+                transform.localRotation = restLocalRot;
+                shakenLocalRot = restLocalRot;
             }
         }
     }

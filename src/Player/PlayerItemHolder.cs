@@ -127,7 +127,9 @@ namespace Project.Player
             if (currentHeldVisual != null)
             {
                 // Destroy is deferred to the end of the frame, so the old visual can stay visible
-                // for one frame alongside the new one.
+                // for one frame alongside the new one. Its own material copy goes with it.
+                Renderer oldRenderer = currentHeldVisual.GetComponent<Renderer>();
+                if (oldRenderer != null) Destroy(oldRenderer.material);
                 Destroy(currentHeldVisual);
                 currentHeldVisual = null;
             }

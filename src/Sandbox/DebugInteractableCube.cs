@@ -28,7 +28,7 @@ namespace Project.Sandbox
         /// </summary>
         private void OnMouseDown()
         {
-            Interact(gameObject);
+            if (canInteract) Interact(gameObject);
         }
     }
 }

@@ -224,12 +224,12 @@ namespace Project.Sandbox
             Debug.LogWarning($"<color=#ffff55>[PHASE 11] {currentObjective}</color>");
 
             // The scenario only continues past this step through HandleCheckpointDecision changing
-            // the step; if spawning fails and no decision arrives, the coroutine waits here for
-            // ever.
+            // the step; with nothing spawned or no checkpoint manager no decision can arrive, so
+            // the wait is skipped then.
             SpawnSkinwalkerDrAris();
 
             // Wait until player makes a checkpoint decision
-            while (currentStep == IntegrationStep.Step5_BoothInspection)
+            while (currentStep == IntegrationStep.Step5_BoothInspection && skinwalkerNPCPrefab != null && npcSpawnPoint != null && CheckpointManager.Instance != null)
             {
                 yield return null;
             }

@@ -157,8 +157,10 @@ namespace UnityEngine
 
     public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
+        public Font font { get; set; }
         public string text { get; set; } = "";
         public int fontSize { get; set; }
         public float characterSize { get; set; } = 1f;
@@ -167,7 +169,11 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public sealed class Font : Object { }
+    public sealed class Font : Object
+    {
+        Material fontMaterial;
+        public Material material => fontMaterial ??= new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material" };
+    }
 
     public static class Gizmos
     {

@@ -44,6 +44,12 @@ namespace Game.Tests
             Assert.True(Play.Find<Door>().IsOpen);
             Assert.Contains("[sound] DoorOpen", output);
             Assert.Contains("[sound] Procedural_DoorMove", output);
+
+            Door door = Play.Find<Door>();
+            Host.SceneBuilder.Set(door, "animationDuration", 0f);
+            play.Do("wait 1", "look Security_Door", "press E");
+            Assert.False(door.IsOpen);
+            Assert.True(door.CanInteract);
         }
 
         [Fact]

@@ -32,6 +32,14 @@ namespace Game.Tests
             Assert.Equal(0.05f, Time.timeScale); // hit-stop
             play.Do("wait 0.1");
             Assert.Equal(1f, Time.timeScale);
+
+            // A shot just before the terminal takes the view: the shake dies out back at the rest pose.
+            Transform view = Camera.main.transform;
+            play.Do("wait 1", "look Security_Terminal");
+            Quaternion rest = view.localRotation;
+            play.Do("press Mouse0", "press E", "wait 1");
+            Assert.True(Play.Find<Project.Interaction.SecurityTerminal>().IsAccessing);
+            Assert.True(rest == view.localRotation);
         }
 
         [Fact]

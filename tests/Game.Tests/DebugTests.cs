@@ -44,15 +44,24 @@ namespace Game.Tests
         {
             using var play = new Play();
             Assert.Equal(new Vector3(100f, 0f, 0f), Play.Find<FacilityMapBuilder>().transform.position);
-            Transform controlRoomFloor = null;
+            Transform controlRoomFloor = null, airlockLeft = null, airlockRight = null, airlockSign = null;
             int barsOfCell1 = 0;
             foreach (Transform t in Object.FindObjectsByType<Transform>(FindObjectsSortMode.None))
             {
                 if (t.name == "Room_ControlAndSurveillance_Floor") controlRoomFloor = t;
                 if (t.name.StartsWith("Cell_Bar_1_")) barsOfCell1++;
+                if (t.parent != null && t.parent.name == "Door_Airlock_East" && t.name == "Door_Panel_Left") airlockLeft = t;
+                if (t.parent != null && t.parent.name == "Door_Airlock_East" && t.name == "Door_Panel_Right") airlockRight = t;
+                if (t.name == "Sign_[1] AIRLOCK DOOR") airlockSign = t;
             }
             Assert.Equal(new Vector3(83f, 0f, -8f), controlRoomFloor.position);
             Assert.Equal(5, barsOfCell1);
+            // The east-wall door's panels close the opening along Z.
+            Assert.True(airlockLeft.position == new Vector3(98f, 1.3f, 0.55f) && airlockRight.position == new Vector3(98f, 1.3f, -0.55f));
+
+            // Its sign's text has a font and stands in front of the plate.
+            Assert.NotNull(airlockSign.GetComponent<TextMesh>().font);
+            Assert.True(Vector3.Dot(airlockSign.GetChild(0).position - airlockSign.position, airlockSign.forward) > 0.04f);
         }
 
         [Fact]
