@@ -612,14 +612,17 @@ namespace Project.Core
             float duration = 0.22f;
             int samples = (int)(sampleRate * duration);
             float[] data = new float[samples];
+            float phase = 0f;
 
             for (int i = 0; i < samples; i++)
             {
                 float t = (float)i / sampleRate;
-                // The sweep spans the full clip: 987 Hz at t = 0 rising to 1318 Hz at 0.22 s.
+                // The sweep spans the full clip: 987 Hz at t = 0 rising to 1318 Hz at 0.22 s; the
+                // phase is accumulated sample by sample, so the heard pitch follows it.
                 float freq = Mathf.Lerp(987f, 1318f, t / duration);
+                phase = (phase + 2.0f * Mathf.PI * freq / sampleRate) % (2.0f * Mathf.PI);
                 float decay = Mathf.Exp(-t * 9f);
-                data[i] = Mathf.Sin(2.0f * Mathf.PI * freq * t) * decay * 0.4f;
+                data[i] = Mathf.Sin(phase) * decay * 0.4f;
             }
 
             AudioClip clip = AudioClip.Create("Procedural_TokenEarned", samples, 1, sampleRate, false);

@@ -302,6 +302,7 @@ namespace Project.Creature
             float duration = isDetect ? 0.65f : 0.40f;
             int samples = Mathf.FloorToInt(sampleRate * duration);
             float[] data = new float[samples];
+            float phase = 0f;
 
             for (int i = 0; i < samples; i++)
             {
@@ -311,7 +312,9 @@ namespace Project.Creature
 
                 // 1. Kaba sinusoidal saf dusuk frekans agir titresim
                 float freq = isDetect ? 90.0f - (timeNormalized * 30.0f) : 160.0f + (Mathf.Sin(timeNormalized * 80.0f) * 40.0f);
-                float sine = Mathf.Sin(2.0f * Mathf.PI * freq * timeNormalized) * (UnityEngine.Random.value * 0.4f + 0.6f);
+                // The phase is accumulated sample by sample, so the heard pitch follows freq.
+                phase = (phase + 2.0f * Mathf.PI * freq / sampleRate) % (2.0f * Mathf.PI);
+                float sine = Mathf.Sin(phase) * (UnityEngine.Random.value * 0.4f + 0.6f);
 
                 // 2. Gurultu karisimi (Hirilti)
                 float noise = (UnityEngine.Random.value * 2.0f - 1.0f) * 0.35f;

@@ -185,6 +185,7 @@ namespace Project.Interaction
             // 44100 * 0.85 gives 37485 mono samples.
             int sampleLength = Mathf.FloorToInt(sampleRate * duration);
             float[] samples = new float[sampleLength];
+            float spoolPhase = 0f;
 
             for (int i = 0; i < sampleLength; i++)
             {
@@ -201,8 +202,10 @@ namespace Project.Interaction
                 // Phase 3: Motor spooling up deep to optimal operating frequency (0.4s - 0.85s)
                 float frequency = 60f + ((t - 0.4f) * 40f);
                 // The frequency goes below 60 Hz before 0.4s, but spoolUp is zeroed there, so only
-                // the range from 60 Hz up to about 78 Hz at 0.85s is heard.
-                float spoolUp = t >= 0.4f ? Mathf.Sin(Mathf.PI * 2f * frequency * t) * 0.6f : 0f;
+                // the range from 60 Hz up to about 78 Hz at 0.85s is heard; the phase is
+                // accumulated sample by sample, so the heard pitch follows frequency.
+                spoolPhase = (spoolPhase + Mathf.PI * 2f * frequency / sampleRate) % (Mathf.PI * 2f);
+                float spoolUp = t >= 0.4f ? Mathf.Sin(spoolPhase) * 0.6f : 0f;
 
                 samples[i] = (click * 0.5f) + (airPump * 0.4f) + (spoolUp * 0.6f);
             }

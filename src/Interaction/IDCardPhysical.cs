@@ -433,6 +433,7 @@ namespace Project.Interaction
             float duration = 0.25f;
             int sampleLength = Mathf.FloorToInt(sampleRate * duration);
             float[] samples = new float[sampleLength];
+            float phase = 0f;
 
             for (int i = 0; i < sampleLength; i++)
             {
@@ -444,7 +445,9 @@ namespace Project.Interaction
                 // Sliding dry paper swoosh (filtered white noise)
                 float freq = pickup ? (240f + (t * 300f)) : (400f - (t * 250f));
                 float noise = (UnityEngine.Random.value * 2f - 1f) * 0.3f;
-                float swooshTone = Mathf.Sin(Mathf.PI * 2f * freq * t) * 0.4f;
+                // The phase is accumulated sample by sample, so the heard pitch follows freq.
+                phase = (phase + Mathf.PI * 2f * freq / sampleRate) % (Mathf.PI * 2f);
+                float swooshTone = Mathf.Sin(phase) * 0.4f;
 
                 samples[i] = (noise + swooshTone) * decay * 0.45f;
             }

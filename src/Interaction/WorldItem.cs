@@ -118,13 +118,16 @@ namespace Project.Interaction
             // At 44100 Hz for 0.16 s this is 7056 mono samples.
             int sampleCount = Mathf.FloorToInt(sampleRate * duration);
             float[] soundData = new float[sampleCount];
+            float phase = 0f;
 
             for (int i = 0; i < sampleCount; i++)
             {
                 float t = (float)i / sampleRate;
-                // Frequency sweeps upward from 350 Hz toward about 422 Hz at the end of the clip.
+                // Frequency sweeps upward from 350 Hz toward about 422 Hz at the end of the clip;
+                // the phase is accumulated sample by sample, so the heard pitch follows it.
                 float freq = 350f + (t * 450f);
-                float tone = Mathf.Sin(2f * Mathf.PI * freq * t) * 0.4f;
+                phase = (phase + 2f * Mathf.PI * freq / sampleRate) % (2f * Mathf.PI);
+                float tone = Mathf.Sin(phase) * 0.4f;
                 float noise = (Random.value * 2f - 1f) * 0.2f;
                 // Exponential decay at rate 24 leaves about 2% amplitude by 0.16 s, so the clip
                 // ends near silence.

@@ -276,17 +276,20 @@ namespace Project.Player
             // 44100 × 0.18 gives 7938 samples.
             int length = (int)(sampleRate * dur);
             float[] data = new float[length];
+            float wavePhase = 0f;
 
             for (int i = 0; i < length; i++)
             {
                 float t = (float)i / sampleRate;
-                // Rapid upward frequency glide
+                // Rapid upward frequency glide; the wave's phase is accumulated sample by sample,
+                // so the heard pitch follows freq.
                 float freq = Mathf.Lerp(1400f, 2400f, t / dur);
+                wavePhase = (wavePhase + 2.0f * Mathf.PI * freq / sampleRate) % (2.0f * Mathf.PI);
                 float phase = t / dur;
                 // The half-sine envelope starts and ends at zero, which avoids clicks at the edges
                 // of the clip.
                 float envelope = Mathf.Sin(phase * Mathf.PI); // Smooth fade in/out bell envelope
-                data[i] = Mathf.Sin(2.0f * Mathf.PI * freq * t) * envelope * 0.5f;
+                data[i] = Mathf.Sin(wavePhase) * envelope * 0.5f;
             }
 
             AudioClip clip = AudioClip.Create("UV_ReactionChirp", length, 1, sampleRate, false);
