@@ -154,6 +154,9 @@ namespace Project.Core
             // Returns the first schedule whose DayNumber matches; a duplicate day number later in
             // the list is ignored, and null leaves the manager idle until the next shift start.
             activeSchedule = dailySchedules.Find(s => s != null && s.DayNumber == dayNumber);
+            // Arrivals still queued from a shift that was restarted or reloaded without ending
+            // are dropped, since the schedule below queues them afresh.
+            pendingNPCQueue.Clear();
 
             if (activeSchedule != null)
             {

@@ -63,9 +63,9 @@ namespace Project.Sandbox
                 return;
             }
 
-            // Only one visitor may be at the booth at a time, and none while a decision is still
-            // being resolved.
-            if (checkpointManager.HasNPCAtBooth || checkpointManager.IsProcessingDecision)
+            // Only one visitor may be at the booth or walking to it at a time, and none while a
+            // decision is still being resolved.
+            if (checkpointManager.HasNPCAtBooth || checkpointManager.IsProcessingDecision || checkpointManager.CurrentNPC != null)
             {
                 Debug.LogWarning("[CheckpointDebugSpawner] Checkpoint booth is currently occupied!");
                 return;
@@ -101,7 +101,7 @@ namespace Project.Sandbox
                 return;
             }
 
-            if (checkpointManager.HasNPCAtBooth || checkpointManager.IsProcessingDecision)
+            if (checkpointManager.HasNPCAtBooth || checkpointManager.IsProcessingDecision || checkpointManager.CurrentNPC != null)
             {
                 Debug.LogWarning("[CheckpointDebugSpawner] Checkpoint booth is currently occupied!");
                 return;
@@ -129,7 +129,7 @@ namespace Project.Sandbox
                 return;
             }
 
-            if (checkpointManager.HasNPCAtBooth || checkpointManager.IsProcessingDecision)
+            if (checkpointManager.HasNPCAtBooth || checkpointManager.IsProcessingDecision || checkpointManager.CurrentNPC != null)
             {
                 Debug.LogWarning("[CheckpointDebugSpawner] Checkpoint booth is currently occupied!");
                 return;

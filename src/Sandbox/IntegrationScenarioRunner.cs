@@ -302,9 +302,9 @@ namespace Project.Sandbox
 
         private void HandleTaskResolved(TaskBase task)
         {
-            // A failed or cancelled generator task leaves the step alone; only completion moves it
-            // on.
-            if (task is GeneratorTask && task.CurrentState == TaskState.Completed)
+            // A failed or cancelled generator task leaves the step alone; only completion during
+            // the creature step moves it on.
+            if (currentStep == IntegrationStep.Step3_CreatureAmbush && task is GeneratorTask && task.CurrentState == TaskState.Completed)
             {
                 currentStep = IntegrationStep.Step4_GeneratorRepaired;
             }
@@ -315,7 +315,9 @@ namespace Project.Sandbox
             // Decisions made outside step five do not change the scenario result.
             if (currentStep == IntegrationStep.Step5_BoothInspection)
             {
-                if (isCorrect)
+                // A generator repair that failed earlier in the run fails the scenario too.
+                bool repairFailed = TaskManager.Instance != null && TaskManager.Instance.GeneratorTask != null && TaskManager.Instance.GeneratorTask.CurrentState == TaskState.Failed;
+                if (isCorrect && !repairFailed)
                 {
                     currentStep = IntegrationStep.ScenarioCompleted;
                     currentObjective = "<color=#55ff55>BAŞARILI: Zincirleme senaryo sıfır hata ve ödül ile tamamlandı!</color>";

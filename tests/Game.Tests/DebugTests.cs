@@ -26,6 +26,13 @@ namespace Game.Tests
             Assert.Equal("Travis Scott", CheckpointManager.Instance.CurrentNPC.CardData.EmployeeName);
             play.Do("look Button_Dismiss", "press E");
             Assert.Contains("Last Evaluation: NPC: Travis Scott | Decision: Dismiss | Result: CORRECT DECISION", play.Screen);
+
+            // The next scheduled visitor is still walking in: a test spawn must wait for him.
+            play.Do("wait 1");
+            var walkingIn = CheckpointManager.Instance.CurrentNPC;
+            Assert.True(walkingIn != null && !CheckpointManager.Instance.HasNPCAtBooth);
+            Assert.Contains("Checkpoint booth is currently occupied!", play.Do("click Spawn Forged Name"));
+            Assert.Same(walkingIn, CheckpointManager.Instance.CurrentNPC);
             play.Do("press F1");
             Assert.DoesNotContain("CHECKPOINT TEST SPAWNS", play.Screen);
         }

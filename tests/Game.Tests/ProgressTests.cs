@@ -44,6 +44,13 @@ namespace Game.Tests
             play.Do("wait 1");
             Assert.NotEqual(visitorAt, visitor.position);
             Assert.NotEqual(clock, TimeManager.Instance.FormattedTime);
+
+            // Restarting drops the arrival queued behind the visitor at the booth; the day's plan queues it afresh.
+            play.Do("wait 5");
+            Assert.Equal(1, ScheduleManager.Instance.QueuedNPCCount);
+            play.Do("press Escape", "click RESTART SHIFT");
+            Assert.Equal("22:00", TimeManager.Instance.FormattedTime);
+            Assert.Equal(1, ScheduleManager.Instance.QueuedNPCCount);
         }
 
         [Fact]
