@@ -244,8 +244,8 @@ namespace Project.Campaign
             GUI.DrawTexture(new Rect(panelX, panelY, panelWidth, panelHeight), panelTex);
 
             Color accentColor;
-            string context;
-            string subContext;
+            string headerText;
+            string subheaderText;
             string description;
 
             // Every case assigns all four locals. Putting default with KilledInAction keeps them
@@ -254,8 +254,8 @@ namespace Project.Campaign
             {
                 case CampaignEndingType.ExemplaryPromotion:
                     accentColor = new Color(0.25f, 1.0f, 0.45f, 1f);
-                    context = "OUTPOST 44 // SECURITY CLEARANCE: EXEMPLARY PROMOTION";
-                    subContext = "CENTRAL COMMAND PERSONNEL BOARD - SECTOR 4 ARCHIVE";
+                    headerText = "OUTPOST 44 // SECURITY CLEARANCE: EXEMPLARY PROMOTION";
+                    subheaderText = "CENTRAL COMMAND PERSONNEL BOARD - SECTOR 4 ARCHIVE";
                     description = "Your performance over the 3-day high-threat quarantine cycle has been designated EXEMPLARY.\n\n" +
                                   "Through precise identity card scrutiny, verbal interrogations of research personnel, and astute memory consistency detection, " +
                                   "all biological mimics (Skinwalkers) attempting checkpoint breach were successfully identified.\n\n" +
@@ -265,8 +265,8 @@ namespace Project.Campaign
 
                 case CampaignEndingType.ConditionalProbation:
                     accentColor = new Color(1.0f, 0.82f, 0.20f, 1f);
-                    context = "OUTPOST 44 // CLEARANCE STATUS: CONDITIONAL PROBATION";
-                    subContext = "SECURITY ASSESSMENT LOG - PROVISIONAL RETENTION";
+                    headerText = "OUTPOST 44 // CLEARANCE STATUS: CONDITIONAL PROBATION";
+                    subheaderText = "SECURITY ASSESSMENT LOG - PROVISIONAL RETENTION";
                     description = "You survived the designated 3-shift rotation, but telemetry records indicate minor procedural lapses and delayed response times.\n\n" +
                                   "While the facility was not catastrophically breached, registered errors and unhandled containment alarms have raised concerns with Command.\n\n" +
                                   "You remain on active duty under strict probation. Continued employment requires flawless performance in upcoming shifts.";
@@ -274,8 +274,8 @@ namespace Project.Campaign
 
                 case CampaignEndingType.SecurityBreach:
                     accentColor = new Color(1.0f, 0.25f, 0.25f, 1f);
-                    context = "OUTPOST 44 // CRITICAL FAILURE: FACILITY OVERRUN";
-                    subContext = "IMMEDIATE DISCIPLINARY DISCHARGE - CONTRACT TERMINATED";
+                    headerText = "OUTPOST 44 // CRITICAL FAILURE: FACILITY OVERRUN";
+                    subheaderText = "IMMEDIATE DISCIPLINARY DISCHARGE - CONTRACT TERMINATED";
                     description = "MAXIMUM SECURITY VIOLATION CAPACITY EXCEEDED.\n\n" +
                                   "Due to erroneous checkpoint decisions or failure to detect disguised biological mimics, the quarantine perimeter of Sector 4 has collapsed.\n\n" +
                                   "Airlock protocols failed to prevent containment infiltration. You are relieved of duty and facing military tribunal inquiry.";
@@ -286,8 +286,8 @@ namespace Project.Campaign
                 case CampaignEndingType.KilledInAction:
                 default:
                     accentColor = new Color(0.9f, 0.10f, 0.10f, 1f);
-                    context = "OUTPOST 44 // CASUALTY LOG: KILLED IN ACTION";
-                    subContext = "BIO-SECURITY BREACH - NO VITAL SIGNS DETECTED";
+                    headerText = "OUTPOST 44 // CASUALTY LOG: KILLED IN ACTION";
+                    subheaderText = "BIO-SECURITY BREACH - NO VITAL SIGNS DETECTED";
                     description = "SECURITY GUARD OVERCOME IN CORRIDOR AMBUSH.\n\n" +
                                   "A predatory entity exploited doorway blind spots outside the security booth. Guard life signs ceased at post. " +
                                   "Security booth keycards and control credentials were recovered by hostile biomass.\n\n" +
@@ -311,10 +311,10 @@ namespace Project.Campaign
             // The style objects are shared, so the text colour is reassigned every frame to follow
             // the current ending's accent.
             headerStyle.normal.textColor = accentColor;
-            GUILayout.Label(context, headerStyle);
+            GUILayout.Label(headerText, headerStyle);
 
             subheaderStyle.normal.textColor = new Color(accentColor.r, accentColor.g, accentColor.b, 0.7f);
-            GUILayout.Label(subContext, subheaderStyle);
+            GUILayout.Label(subheaderText, subheaderStyle);
 
             GUILayout.Space(12f);
 

@@ -24,14 +24,14 @@ namespace Project.Campaign
     }
 
     /// <summary>
-    /// Aggregates full vertical slice telemetry across the 3-day span.
+    /// Aggregates full campaign telemetry across the 3-day span.
     /// Orchestrates ending evaluations for Pass, Fail (Security Breach), and Death screens.
     /// </summary>
     [DisallowMultipleComponent]
     public class CampaignManager : MonoBehaviour
     {
-        [Header("Campaign Slice Configuration")]
-        [Tooltip("Vertical slice icin tamamlanacak toplam vardiya sayisi (GDD Standardi: 3 gun).")]
+        [Header("Campaign Configuration")]
+        [Tooltip("Kampanyada tamamlanacak toplam vardiya sayisi (3 gun).")]
         [SerializeField] private int maxCampaignDays = 3;
 
         [Tooltip("Otomatik olarak CampaignEndingUI bilesenini sahneye ekler.")]

@@ -167,7 +167,7 @@ namespace Project.Core
 
             // Only the first Door found is bound, so other doors in the scene make no movement
             // sound through this manager.
-            securityDoor = UnityEngine.Object.FindFirstObjectByType<Door>();
+            securityDoor = FindFirstObjectByType<Door>();
         }
 
         /// <summary>
@@ -641,11 +641,11 @@ namespace Project.Core
             for (int i = 0; i < samples; i++)
             {
                 float t = (float)i / sampleRate;
-                float sw = Mathf.Sin(2.0f * Mathf.PI * 185f * t) >= 0f ? 0.3f : -0.3f;
-                float sw2 = Mathf.Sin(2.0f * Mathf.PI * 215f * t) >= 0f ? 0.3f : -0.3f;
+                float lowSquare = Mathf.Sin(2.0f * Mathf.PI * 185f * t) >= 0f ? 0.3f : -0.3f;
+                float highSquare = Mathf.Sin(2.0f * Mathf.PI * 215f * t) >= 0f ? 0.3f : -0.3f;
                 float env = Mathf.Clamp01(1f - (t / duration));
                 // Two ±0.3 squares sum to at most 0.6, so the peak is 0.42 after the 0.7 gain.
-                data[i] = (sw + sw2) * env * 0.7f;
+                data[i] = (lowSquare + highSquare) * env * 0.7f;
             }
 
             AudioClip clip = AudioClip.Create("Procedural_ErrorBuzzer", samples, 1, sampleRate, false);
@@ -668,7 +668,7 @@ namespace Project.Core
                 float env = Mathf.Sin((t / duration) * Mathf.PI);
                 
                 // Vocal cluster pulse FM
-                float mod = Mathf.Sin(53.407078f * t) * 35f;
+                float mod = Mathf.Sin(2.0f * Mathf.PI * 8.5f * t) * 35f;
                 float tone = Mathf.Sin(2.0f * Mathf.PI * (60f + mod) * t);
                 float noise = (UnityEngine.Random.value * 2f - 1f) * 0.25f;
                 

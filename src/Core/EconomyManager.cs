@@ -199,7 +199,7 @@ namespace Project.Core
 
         // --- REWARD HANDLERS ---
 
-        private void HandleCheckpointDecision(NPC.NPCController npc, CheckpointDecisionType decision, bool isCorrect)
+        private void HandleCheckpointDecision(NPCController npc, CheckpointDecisionType decision, bool isCorrect)
         {
             // Wrong decisions cost nothing here; only correct ones pay out.
             if (isCorrect)
@@ -226,7 +226,7 @@ namespace Project.Core
 
         private void HandleCreatureNeutralized(CreatureController creature)
         {
-            AddTokens(creatureNeutralizedReward, $"Creature Neutralized");
+            AddTokens(creatureNeutralizedReward, "Creature Neutralized");
         }
 
         public void ResetTokens()

@@ -97,19 +97,19 @@ namespace Project.Core
         {
             cachedLights.Clear();
             Light[] lights = FindObjectsByType<Light>(FindObjectsSortMode.None);
-            foreach (Light l in lights)
+            foreach (Light sceneLight in lights)
             {
                 // Directional lights and any light with StatusLight or MuzzleFlash in its name
                 // keep their own look during a failure.
-                if (l.type != LightType.Directional && 
-                    !l.name.Contains("StatusLight") && 
-                    !l.name.Contains("MuzzleFlash"))
+                if (sceneLight.type != LightType.Directional && 
+                    !sceneLight.name.Contains("StatusLight") && 
+                    !sceneLight.name.Contains("MuzzleFlash"))
                 {
                     cachedLights.Add(new OriginalLightData
                     {
-                        light = l,
-                        color = l.color,
-                        intensity = l.intensity
+                        light = sceneLight,
+                        color = sceneLight.color,
+                        intensity = sceneLight.intensity
                     });
                 }
             }

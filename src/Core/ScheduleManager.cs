@@ -313,14 +313,14 @@ namespace Project.Core
             // Initialize data
             if (entry.NPCType == ScheduleNPCType.Scientist || entry.NPCType == ScheduleNPCType.SkinwalkerDisguised)
             {
-                var sciComp = spawnedObj.GetComponent<ScientistComponent>();
-                if (sciComp == null && entry.ScientistData != null)
+                var scientistComponent = spawnedObj.GetComponent<ScientistComponent>();
+                if (scientistComponent == null && entry.ScientistData != null)
                 {
-                    sciComp = spawnedObj.AddComponent<ScientistComponent>();
+                    scientistComponent = spawnedObj.AddComponent<ScientistComponent>();
                 }
-                if (sciComp != null && entry.ScientistData != null)
+                if (scientistComponent != null && entry.ScientistData != null)
                 {
-                    sciComp.Initialize(entry.ScientistData);
+                    scientistComponent.Initialize(entry.ScientistData);
                 }
                 else if (entry.CustomCardData != null)
                 {
@@ -370,11 +370,11 @@ namespace Project.Core
                     // point is not set.
                     if (creaturePrefab != null && creatureDirectSpawnPoint != null)
                     {
-                        var cObj = Instantiate(creaturePrefab, creatureDirectSpawnPoint.position, creatureDirectSpawnPoint.rotation);
-                        var cCon = cObj.GetComponent<CreatureController>();
-                        if (cCon != null)
+                        var creatureObject = Instantiate(creaturePrefab, creatureDirectSpawnPoint.position, creatureDirectSpawnPoint.rotation);
+                        var creature = creatureObject.GetComponent<CreatureController>();
+                        if (creature != null)
                         {
-                            cCon.ForceChase();
+                            creature.ForceChase();
                         }
                     }
                     break;
