@@ -22,11 +22,11 @@ namespace Project.Checkpoint
         public int scheduledExitHour;
         public int scheduledExitMinute;
 
-        public InsideNPCRecord(NPCController n, int h, int m)
+        public InsideNPCRecord(NPCController npc, int exitHour, int exitMinute)
         {
-            npc = n;
-            scheduledExitHour = h;
-            scheduledExitMinute = m;
+            this.npc = npc;
+            scheduledExitHour = exitHour;
+            scheduledExitMinute = exitMinute;
         }
     }
 
@@ -111,10 +111,10 @@ namespace Project.Checkpoint
             }
 
             // Notify the scientist system of the arrival
-            var sc = npc.GetComponent<ScientistComponent>();
-            if (sc != null && sc.ScientistData != null && ScientistSystem.Instance != null)
+            var scientist = npc.GetComponent<ScientistComponent>();
+            if (scientist != null && scientist.ScientistData != null && ScientistSystem.Instance != null)
             {
-                ScientistSystem.Instance.NotifyScientistArrived(sc.ScientistData.IdentityData.EmployeeId, sc.ScientistData.IdentityData.EmployeeName);
+                ScientistSystem.Instance.NotifyScientistArrived(scientist.ScientistData.IdentityData.EmployeeId, scientist.ScientistData.IdentityData.EmployeeName);
             }
 
             OnNPCArrivedAtBooth?.Invoke(npc);
@@ -279,18 +279,18 @@ namespace Project.Checkpoint
 
             // Add 35-49 minutes in-game passage time
             int randomMinutesToAdd = UnityEngine.Random.Range(35, 50);
-            int exitTotalMins = curMin + randomMinutesToAdd;
-            int exitH = curHour;
-            if (exitTotalMins >= 60)
+            int exitMinute = curMin + randomMinutesToAdd;
+            int exitHour = curHour;
+            if (exitMinute >= 60)
             {
                 // Hours roll over through midnight, e.g. 23:40 plus 45 minutes gives 85 total, so
                 // the hour becomes (23 + 1) % 24 = 0 and the minute 25, giving 00:25.
-                exitH = (exitH + exitTotalMins / 60) % 24;
-                exitTotalMins = exitTotalMins % 60;
+                exitHour = (exitHour + exitMinute / 60) % 24;
+                exitMinute = exitMinute % 60;
             }
 
-            insideFacilityNPCs.Add(new InsideNPCRecord(npc, exitH, exitTotalMins));
-            Debug.Log($"<color=#55ffff>[CHECKPOINT EXIT QUEUE]</color> {npc.CardData?.EmployeeName} tesise giriş yaptı. Çıkış dönüşü planlandı: {exitH:D2}:{exitTotalMins:D2}");
+            insideFacilityNPCs.Add(new InsideNPCRecord(npc, exitHour, exitMinute));
+            Debug.Log($"<color=#55ffff>[CHECKPOINT EXIT QUEUE]</color> {npc.CardData?.EmployeeName} tesise giriş yaptı. Çıkış dönüşü planlandı: {exitHour:D2}:{exitMinute:D2}");
         }
 
         // Minutes since 22:00, so times after midnight sort after the evening ones

@@ -23,10 +23,10 @@ namespace Project.Data
 
         public QuestionAnswerPair() { }
 
-        public QuestionAnswerPair(DialogueQuestionSO q, string a)
+        public QuestionAnswerPair(DialogueQuestionSO question, string answerText)
         {
-            question = q;
-            answerText = a;
+            this.question = question;
+            this.answerText = answerText;
         }
     }
 }

@@ -25,10 +25,10 @@ namespace Project.Save
         /// Parameterless constructor is kept for deserialization.
         /// </summary>
         public UpgradeSaveEntry() { }
-        public UpgradeSaveEntry(string k, int t)
+        public UpgradeSaveEntry(string key, int tier)
         {
-            key = k;
-            tier = t;
+            this.key = key;
+            this.tier = tier;
         }
     }
 
@@ -221,9 +221,9 @@ namespace Project.Save
                 // 4. Shop Upgrades
                 if (UpgradeManager.Instance != null)
                 {
-                    foreach (var pair in UpgradeManager.Instance.AllUpgrades)
+                    foreach (var upgrade in UpgradeManager.Instance.AllUpgrades)
                     {
-                        data.upgrades.Add(new UpgradeSaveEntry(pair.key, pair.currentTier));
+                        data.upgrades.Add(new UpgradeSaveEntry(upgrade.key, upgrade.currentTier));
                     }
                 }
 
@@ -323,10 +323,10 @@ namespace Project.Save
                     foreach (var entry in data.upgrades)
                     {
                         // Keys that no longer match a known upgrade are ignored.
-                        var instance = UpgradeManager.Instance.GetUpgrade(entry.key);
-                        if (instance != null)
+                        var upgrade = UpgradeManager.Instance.GetUpgrade(entry.key);
+                        if (upgrade != null)
                         {
-                            instance.currentTier = entry.tier;
+                            upgrade.currentTier = entry.tier;
                         }
                     }
                     // Re-apply active upgrade bonuses

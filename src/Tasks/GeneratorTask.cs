@@ -5,7 +5,7 @@ namespace Project.Tasks
 {
     /// <summary>
     /// Concrete power or generator lifecycle task.
-    /// Modeled as a content-ready placeholder, awaiting physical generator inspection and repair hooks.
+    /// Resolved when the operator repairs the generator at its panel.
     /// </summary>
     [DisallowMultipleComponent]
     public class GeneratorTask : TaskBase

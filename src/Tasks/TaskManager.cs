@@ -7,7 +7,7 @@ namespace Project.Tasks
 {
     /// <summary>
     /// Central manager for all scheduled facility tasks on Outpost 44.
-    /// Implements a high-level API for future inspection and checkpoint integration.
+    /// Implements a high-level API for triggering tasks and following their lifecycle events.
     /// </summary>
     [DisallowMultipleComponent]
     public class TaskManager : MonoBehaviour
