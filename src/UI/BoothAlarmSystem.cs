@@ -369,11 +369,11 @@ namespace Project.UI
                         GUI.DrawTexture(bulbRect, bulbGreenTex);
                     }
 
-                    GUIStyle lmStyle = new GUIStyle(GUI.skin.label);
-                    lmStyle.alignment = TextAnchor.MiddleCenter;
-                    lmStyle.fontSize = 10;
-                    lmStyle.normal.textColor = new Color(0.05f, 0.25f, 0.05f);
-                    GUI.Label(bulbRect, $"{i + 1}", lmStyle);
+                    GUIStyle slotNumberStyle = new GUIStyle(GUI.skin.label);
+                    slotNumberStyle.alignment = TextAnchor.MiddleCenter;
+                    slotNumberStyle.fontSize = 10;
+                    slotNumberStyle.normal.textColor = new Color(0.05f, 0.25f, 0.05f);
+                    GUI.Label(bulbRect, $"{i + 1}", slotNumberStyle);
                 }
             }
 

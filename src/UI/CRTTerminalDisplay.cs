@@ -283,9 +283,8 @@ namespace Project.UI
             if (Input.GetKeyDown(KeyCode.Tab))
             {
                 // Wraps past the last tab back to Personnel: from SystemStatus (4), (4 + 1) % 5 =
-                // 0. The modulus must stay equal to the enum's member count and the panel array
-                // length.
-                int nextTab = ((int)currentTab + 1) % 5;
+                // 0. The panel array holds one panel for each member of the enum.
+                int nextTab = ((int)currentTab + 1) % tabContentPanels.Length;
                 SwitchTab((TerminalTab)nextTab);
             }
 
@@ -313,11 +312,11 @@ namespace Project.UI
             }
             else if (currentTab == TerminalTab.Upgrades)
             {
-                if (Input.GetKeyDown(KeyCode.Keypad1)) ExecutePurchaseUpgrade("PatrolBoots");
-                else if (Input.GetKeyDown(KeyCode.Keypad2)) ExecutePurchaseUpgrade("InventoryRig");
-                else if (Input.GetKeyDown(KeyCode.Keypad3)) ExecutePurchaseUpgrade("UVAmplifier");
-                else if (Input.GetKeyDown(KeyCode.Keypad4)) ExecutePurchaseUpgrade("AmmoRequisition");
-                else if (Input.GetKeyDown(KeyCode.Keypad5)) ExecutePurchaseUpgrade("SecurityLicense");
+                if (Input.GetKeyDown(KeyCode.Keypad1)) ExecutePurchaseUpgrade(UpgradeManager.UPGRADE_BOOTS);
+                else if (Input.GetKeyDown(KeyCode.Keypad2)) ExecutePurchaseUpgrade(UpgradeManager.UPGRADE_RIG);
+                else if (Input.GetKeyDown(KeyCode.Keypad3)) ExecutePurchaseUpgrade(UpgradeManager.UPGRADE_UV);
+                else if (Input.GetKeyDown(KeyCode.Keypad4)) ExecutePurchaseUpgrade(UpgradeManager.UPGRADE_AMMO);
+                else if (Input.GetKeyDown(KeyCode.Keypad5)) ExecutePurchaseUpgrade(UpgradeManager.UPGRADE_LICENSE);
             }
         }
 
@@ -426,18 +425,18 @@ namespace Project.UI
 
                 for (int i = 0; i < totalCount; i++)
                 {
-                    var r = db.AuthorizedPersonnel[i];
-                    if (r != null && r.ExpectedCardData != null)
+                    var rosterRecord = db.AuthorizedPersonnel[i];
+                    if (rosterRecord != null && rosterRecord.ExpectedCardData != null)
                     {
                         if (i == currentRecordIndex)
                         {
                             sb.AppendFormat("<color=#55ff55><b>>> {0}. {1} [{2}] <<</b></color>\n",
-                                i + 1, r.ExpectedCardData.EmployeeName, r.ExpectedCardData.EmployeeId);
+                                i + 1, rosterRecord.ExpectedCardData.EmployeeName, rosterRecord.ExpectedCardData.EmployeeId);
                         }
                         else
                         {
                             sb.AppendFormat("<color=#2a8a42>   {0}. {1} [{2}]</color>\n",
-                                i + 1, r.ExpectedCardData.EmployeeName, r.ExpectedCardData.EmployeeId);
+                                i + 1, rosterRecord.ExpectedCardData.EmployeeName, rosterRecord.ExpectedCardData.EmployeeId);
                         }
                     }
                 }
@@ -647,13 +646,13 @@ namespace Project.UI
             int maxErrors = ErrorManager.Instance != null ? ErrorManager.Instance.MaxErrorCapacity : 3;
             float shiftProgress = TimeManager.Instance != null ? TimeManager.Instance.ShiftProgress01 * 100f : 0f;
 
-            string statusRegistryColor = currentErrors > 0 ? "#ff5555" : "#55ff55";
+            string errorCountColor = currentErrors > 0 ? "#ff5555" : "#55ff55";
 
             facilityStatusReportText.text =
                 "<b>OUTPOST 44 // SECURITY TELEMETRY & STATUS REPORT</b>\n\n" +
                 $"CURRENT IN-GAME TIME: <color=#ffff55>{currentTime}</color> (Shift Progress: {shiftProgress:F0}%)\n" +
                 $"ACTIVE WORK SHIFT:    <color=#55ff55>DAY {currentDay}</color>\n" +
-                $"REGISTERED ERRORS:    <color={statusRegistryColor}>{currentErrors} / {maxErrors} VIOLATIONS</color>\n" +
+                $"REGISTERED ERRORS:    <color={errorCountColor}>{currentErrors} / {maxErrors} VIOLATIONS</color>\n" +
                 "CONTAINMENT INTEGRITY: <color=#55ff55>SECURE (CELLS SEALED)</color>\n" +
                 "AUXILIARY GENERATOR:  <color=#55ff55>ONLINE (LOAD OPTIMAL)</color>\n" +
                 "SECURITY BOOTH DOOR:  <color=#ffff55>AIRLOCK INTERLOCKED</color>\n" +
@@ -738,7 +737,7 @@ namespace Project.UI
             // leaves 0.845..0.855 free before the exit button, which starts at 0.855.
             float tabW = 0.165f;
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < tabButtons.Length; i++)
             {
                 // The loop variable is copied into a local so each lambda captures its own tab
                 // index. Capturing i directly would bind every button to the value i has when the
@@ -925,7 +924,7 @@ namespace Project.UI
             // The order of these keys must match the order of UpgradeManager.AllUpgrades and the
             // Keypad1..5 bindings. The refresh labels row i from AllUpgrades[i], but the button
             // buys upgradeKeys[i].
-            string[] upgradeKeys = { "PatrolBoots", "InventoryRig", "UVAmplifier", "AmmoRequisition", "SecurityLicense" };
+            string[] upgradeKeys = { UpgradeManager.UPGRADE_BOOTS, UpgradeManager.UPGRADE_RIG, UpgradeManager.UPGRADE_UV, UpgradeManager.UPGRADE_AMMO, UpgradeManager.UPGRADE_LICENSE };
             
             // Row layout stacking vertically
             float rowStartY = 0.86f;

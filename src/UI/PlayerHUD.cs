@@ -405,7 +405,7 @@ namespace Project.UI
             GUI.Label(new Rect(padX + 12f, paddingY + 7f, panelWidth - 24f, 22f), $"DAY {day}  //  {timeStr}", clockStyle);
 
             // The credit panel mirrors the clock panel on the right with the same 22-pixel margin.
-            float rightPanelX = Screen.width - panelWidth - 22f;
+            float rightPanelX = Screen.width - panelWidth - padX;
             int tokens = EconomyManager.Instance != null ? EconomyManager.Instance.CurrentTokens : 0;
 
             GUI.color = new Color(0.08f, 0.10f, 0.09f, 0.85f);
@@ -495,12 +495,12 @@ namespace Project.UI
                 {
                     // Fallback counts of 2 shells, 3 rations and 3 uses are shown when
                     // ItemUsageManager is missing.
-                    int hits = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.CurrentShotgunAmmo : 2;
-                    int maxHits = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxShotgunAmmo : 2;
-                    bool isEmpty = hits <= 0;
+                    int shells = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.CurrentShotgunAmmo : 2;
+                    int maxShells = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxShotgunAmmo : 2;
+                    bool isEmpty = shells <= 0;
                     descStyle.normal.textColor = isEmpty ? new Color(1f, 0.35f, 0.35f) : phosphorGreen;
-                    string emptyFlag = isEmpty ? " [EMPTY - PRESS R TO RELOAD]" : " [R: RELOAD]";
-                    GUI.Label(new Rect(descX, descY + 2f, descWidth, 20f), $"EQUIPPED: SHOTGUN // SHELLS: {hits}/{maxHits}{emptyFlag}  [G: DROP]", descStyle);
+                    string reloadHint = isEmpty ? " [EMPTY - PRESS R TO RELOAD]" : " [R: RELOAD]";
+                    GUI.Label(new Rect(descX, descY + 2f, descWidth, 20f), $"EQUIPPED: SHOTGUN // SHELLS: {shells}/{maxShells}{reloadHint}  [G: DROP]", descStyle);
                 }
                 else if (selectedData.ItemType == ItemType.Food)
                 {
@@ -579,32 +579,32 @@ namespace Project.UI
                     GUI.DrawTexture(new Rect(iconX, iconY, iconSize, iconSize), whiteTex);
                     GUI.color = Color.white;
 
-                    string dName = itemData.ItemName;
+                    string slotLabel = itemData.ItemName;
                     if (itemData.ItemType == ItemType.Shotgun)
                     {
-                        int hits = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.CurrentShotgunAmmo : 2;
-                        int maxHits = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxShotgunAmmo : 2;
-                        dName = $"Shotgun\n[{hits}/{maxHits}]";
+                        int shells = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.CurrentShotgunAmmo : 2;
+                        int maxShells = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxShotgunAmmo : 2;
+                        slotLabel = $"Shotgun\n[{shells}/{maxShells}]";
                     }
                     else if (itemData.ItemType == ItemType.Food)
                     {
                         int foodLeft = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.FoodRationsInCrate : 3;
                         int maxFood = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxFoodRations : 3;
-                        dName = $"Food\n[{foodLeft}/{maxFood}]";
+                        slotLabel = $"Food\n[{foodLeft}/{maxFood}]";
                     }
                     else if (itemData.ItemType == ItemType.GeneratorTool)
                     {
-                        int tool = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolUsesRemaining : 3;
-                        int maxTool = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxToolUses : 3;
-                        dName = $"Tools\n[{tool}/{maxTool}]";
+                        int toolUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.ToolUsesRemaining : 3;
+                        int maxToolUses = ItemUsageManager.Instance != null ? ItemUsageManager.Instance.MaxToolUses : 3;
+                        slotLabel = $"Tools\n[{toolUses}/{maxToolUses}]";
                     }
-                    else if (dName.Length > 12)
+                    else if (slotLabel.Length > 12)
                     {
-                        dName = dName.Substring(0, 10) + "..";
+                        slotLabel = slotLabel.Substring(0, 10) + "..";
                     }
 
                     slotItemStyle.normal.textColor = Color.white;
-                    GUI.Label(new Rect(slotX + 2f, startY + 38f, slotSize - 4f, 28f), dName, slotItemStyle);
+                    GUI.Label(new Rect(slotX + 2f, startY + 38f, slotSize - 4f, 28f), slotLabel, slotItemStyle);
                 }
                 else
                 {
@@ -689,16 +689,16 @@ namespace Project.UI
             GUI.DrawTextureWithTexCoords(new Rect(0f, 0f, Screen.width, Screen.height), scanlineTex, new Rect(0f, 0f, 1f, Screen.height / 4f));
 
             // Draws small L-shaped marks in each screen corner, 14 pixels long and 3 thick.
-            float gridMargin = 14f;
+            float cornerMarkLength = 14f;
             GUI.color = new Color(0.01f, 0.02f, 0.01f, 0.45f);
-            GUI.DrawTexture(new Rect(0f, 0f, gridMargin, 3f), whiteTex);
-            GUI.DrawTexture(new Rect(0f, 0f, 3f, gridMargin), whiteTex);
-            GUI.DrawTexture(new Rect(Screen.width - gridMargin, 0f, gridMargin, 3f), whiteTex);
-            GUI.DrawTexture(new Rect(Screen.width - 3f, 0f, 3f, gridMargin), whiteTex);
-            GUI.DrawTexture(new Rect(0f, Screen.height - 3f, gridMargin, 3f), whiteTex);
-            GUI.DrawTexture(new Rect(0f, Screen.height - gridMargin, 3f, gridMargin), whiteTex);
-            GUI.DrawTexture(new Rect(Screen.width - gridMargin, Screen.height - 3f, gridMargin, 3f), whiteTex);
-            GUI.DrawTexture(new Rect(Screen.width - 3f, Screen.height - gridMargin, 3f, gridMargin), whiteTex);
+            GUI.DrawTexture(new Rect(0f, 0f, cornerMarkLength, 3f), whiteTex);
+            GUI.DrawTexture(new Rect(0f, 0f, 3f, cornerMarkLength), whiteTex);
+            GUI.DrawTexture(new Rect(Screen.width - cornerMarkLength, 0f, cornerMarkLength, 3f), whiteTex);
+            GUI.DrawTexture(new Rect(Screen.width - 3f, 0f, 3f, cornerMarkLength), whiteTex);
+            GUI.DrawTexture(new Rect(0f, Screen.height - 3f, cornerMarkLength, 3f), whiteTex);
+            GUI.DrawTexture(new Rect(0f, Screen.height - cornerMarkLength, 3f, cornerMarkLength), whiteTex);
+            GUI.DrawTexture(new Rect(Screen.width - cornerMarkLength, Screen.height - 3f, cornerMarkLength, 3f), whiteTex);
+            GUI.DrawTexture(new Rect(Screen.width - 3f, Screen.height - cornerMarkLength, 3f, cornerMarkLength), whiteTex);
             GUI.color = Color.white;
         }
 
@@ -706,8 +706,8 @@ namespace Project.UI
         {
             // Searched on every OnGUI call and never cached, so the overlay follows whichever
             // scanner currently exists.
-            PlayerUVScanner uvS = Object.FindFirstObjectByType<PlayerUVScanner>();
-            if (uvS == null || !uvS.IsScanning)
+            PlayerUVScanner uvScanner = Object.FindFirstObjectByType<PlayerUVScanner>();
+            if (uvScanner == null || !uvScanner.IsScanning)
             {
                 return;
             }
@@ -738,7 +738,7 @@ namespace Project.UI
                 fontStyle = FontStyle.Bold
             };
 
-            if (uvS.HasDetectedTrace)
+            if (uvScanner.HasDetectedTrace)
             {
                 alertStyle.normal.textColor = new Color(0.2f, 1f, 0.4f);
                 GUI.Label(new Rect(alertX, alertY + 3f, alertWidth, 20f), ">>> [ !!! UV REACTION: BIOLOGICAL ANOMALY DETECTED !!! ] <<<", alertStyle);

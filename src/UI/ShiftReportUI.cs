@@ -20,7 +20,7 @@ namespace Project.UI
         [SerializeField] private bool isReportVisible = false;
 
         // ==========================================
-        // ---Å PER-SHIFT SESSION TRACKING COUNTERS ---Å
+        // --- PER-SHIFT SESSION TRACKING COUNTERS ---
         // ==========================================
         private int shiftInspectedCount = 0;
         private int shiftCorrectDecisions = 0;
@@ -198,7 +198,7 @@ namespace Project.UI
             bool isCampaignCompleted = (reportedDay >= maxCampaignDays);
 
             // ==========================================
-            // ---Å DYNAMIC ADAPTIVE TERMINAL DIMENSIONS ---Å
+            // --- DYNAMIC ADAPTIVE TERMINAL DIMENSIONS ---
             // ==========================================
             float panelWidth = 460f;
             float panelHeight = 390f;
@@ -252,7 +252,7 @@ namespace Project.UI
             GUILayout.FlexibleSpace();
 
             // ==========================================
-            // ---Å STATE-FACTORED RENDERING & ACTION FLOW Å---
+            // --- STATE-FACTORED RENDERING & ACTION FLOW ---
             // ==========================================
             if (isTerminated)
             {
