@@ -202,14 +202,14 @@ namespace Project.Level
             for (int i = 0; i < 3; i++)
             {
                 float cx = cellCenters[i];
-                string cellNameSuffix = $"Containment_Cell_North_{i + 1}";
+                string cellNamePrefix = $"Containment_Cell_North_{i + 1}";
 
                 // Floor/Ceiling/Rear Walls of cell
-                CreateBox(parent, $"{cellNameSuffix}_Floor", new Vector3(cx, yBase, 5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, cellColorMat);
-                CreateBox(parent, $"{cellNameSuffix}_Ceiling", new Vector3(cx, yBase + cellHeight, 5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, ceilingColorMat);
-                CreateBox(parent, $"{cellNameSuffix}_Wall_N", new Vector3(cx, yBase + cellHeight * 0.5f, 8.5f), new Vector3(7.2f, cellHeight, 0.35f), Quaternion.identity, wallMat);
-                CreateBox(parent, $"{cellNameSuffix}_Wall_E", new Vector3(cx + 3.6f, yBase + cellHeight * 0.5f, 5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
-                CreateBox(parent, $"{cellNameSuffix}_Wall_W", new Vector3(cx - 3.6f, yBase + cellHeight * 0.5f, 5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
+                CreateBox(parent, $"{cellNamePrefix}_Floor", new Vector3(cx, yBase, 5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, cellColorMat);
+                CreateBox(parent, $"{cellNamePrefix}_Ceiling", new Vector3(cx, yBase + cellHeight, 5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, ceilingColorMat);
+                CreateBox(parent, $"{cellNamePrefix}_Wall_N", new Vector3(cx, yBase + cellHeight * 0.5f, 8.5f), new Vector3(7.2f, cellHeight, 0.35f), Quaternion.identity, wallMat);
+                CreateBox(parent, $"{cellNamePrefix}_Wall_E", new Vector3(cx + 3.6f, yBase + cellHeight * 0.5f, 5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
+                CreateBox(parent, $"{cellNamePrefix}_Wall_W", new Vector3(cx - 3.6f, yBase + cellHeight * 0.5f, 5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
 
                 // FRONT OPENING with metal bars
                 BuildCellFrontage(parent, cx, yBase, cellHeight, true, i + 1);
@@ -219,13 +219,13 @@ namespace Project.Level
             for (int i = 0; i < 3; i++)
             {
                 float cx = cellCenters[i];
-                string cellNameSuffix = $"Containment_Cell_South_{i + 1}";
+                string cellNamePrefix = $"Containment_Cell_South_{i + 1}";
 
-                CreateBox(parent, $"{cellNameSuffix}_Floor", new Vector3(cx, yBase, -5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, cellColorMat);
-                CreateBox(parent, $"{cellNameSuffix}_Ceiling", new Vector3(cx, yBase + cellHeight, -5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, ceilingColorMat);
-                CreateBox(parent, $"{cellNameSuffix}_Wall_S", new Vector3(cx, yBase + cellHeight * 0.5f, -8.5f), new Vector3(7.2f, cellHeight, 0.35f), Quaternion.identity, wallMat);
-                CreateBox(parent, $"{cellNameSuffix}_Wall_E", new Vector3(cx + 3.6f, yBase + cellHeight * 0.5f, -5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
-                CreateBox(parent, $"{cellNameSuffix}_Wall_W", new Vector3(cx - 3.6f, yBase + cellHeight * 0.5f, -5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
+                CreateBox(parent, $"{cellNamePrefix}_Floor", new Vector3(cx, yBase, -5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, cellColorMat);
+                CreateBox(parent, $"{cellNamePrefix}_Ceiling", new Vector3(cx, yBase + cellHeight, -5.5f), new Vector3(7.2f, 0.2f, 6f), Quaternion.identity, ceilingColorMat);
+                CreateBox(parent, $"{cellNamePrefix}_Wall_S", new Vector3(cx, yBase + cellHeight * 0.5f, -8.5f), new Vector3(7.2f, cellHeight, 0.35f), Quaternion.identity, wallMat);
+                CreateBox(parent, $"{cellNamePrefix}_Wall_E", new Vector3(cx + 3.6f, yBase + cellHeight * 0.5f, -5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
+                CreateBox(parent, $"{cellNamePrefix}_Wall_W", new Vector3(cx - 3.6f, yBase + cellHeight * 0.5f, -5.5f), new Vector3(0.35f, cellHeight, 6f), Quaternion.identity, wallMat);
 
                 BuildCellFrontage(parent, cx, yBase, cellHeight, false, i + 4);
             }
@@ -328,7 +328,7 @@ namespace Project.Level
             // Treads are 5% deeper than the run (0.5 becomes 0.525), so neighbouring steps overlap
             // slightly instead of leaving gaps. This uses only the X component, so these stairs
             // assume a run along X.
-            float stepWidth = Mathf.Abs(stepSize.x) * 1.05f;
+            float treadDepth = Mathf.Abs(stepSize.x) * 1.05f;
             float stepH = Mathf.Abs(stepSize.y);
 
             for (int i = 0; i < stepCount; i++)
@@ -339,7 +339,7 @@ namespace Project.Level
                 Vector3 stepPos = startPos + stepSize * (i + 0.5f);
                 stepPos.y -= stepH * 0.5f;
 
-                CreateBox(stairsRoot.transform, $"Step_{i+1}", stepPos, new Vector3(stepWidth, stepH, width), Quaternion.identity, floorMat);
+                CreateBox(stairsRoot.transform, $"Step_{i+1}", stepPos, new Vector3(treadDepth, stepH, width), Quaternion.identity, floorMat);
             }
 
             // Smooth ramp collider laid over the steps
@@ -351,18 +351,18 @@ namespace Project.Level
             // rotation about Z.
             float rampAngle = Mathf.Atan2(endPos.y - startPos.y, endPos.x - startPos.x) * Mathf.Rad2Deg;
 
-            GameObject rampCollider = new GameObject(name + "_SmoothCollider");
-            rampCollider.transform.SetParent(stairsRoot.transform, false);
+            GameObject rampObject = new GameObject(name + "_SmoothCollider");
+            rampObject.transform.SetParent(stairsRoot.transform, false);
             // The thin collider is lifted 0.05 so that its 0.1 thickness lies on or just above the
             // tread corners.
-            rampCollider.transform.position = rampPos + Vector3.up * 0.05f;
+            rampObject.transform.position = rampPos + Vector3.up * 0.05f;
             // Only a Z rotation is applied, which matches stairs running along X with no change in
             // Z.
-            rampCollider.transform.rotation = Quaternion.Euler(0f, 0f, rampAngle);
+            rampObject.transform.rotation = Quaternion.Euler(0f, 0f, rampAngle);
             // The ramp has only a BoxCollider and no renderer, so the steps are what is seen and
             // the slope is what is walked on.
-            var bc = rampCollider.AddComponent<BoxCollider>();
-            bc.size = new Vector3(rampLength, 0.1f, width);
+            var rampCollider = rampObject.AddComponent<BoxCollider>();
+            rampCollider.size = new Vector3(rampLength, 0.1f, width);
 
             // Metal handrails
             CreateBox(stairsRoot.transform, "Stair_Railing_Left", rampPos + Vector3.forward * (width * 0.5f) + Vector3.up * 0.8f, new Vector3(rampLength, 0.9f, 0.15f), Quaternion.Euler(0f, 0f, rampAngle), metalMat);

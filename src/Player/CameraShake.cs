@@ -130,19 +130,19 @@ namespace Project.Player
                 trauma = Mathf.Max(0f, trauma - decay * Time.deltaTime);
 
                 // Shake is trauma squared for a smoother falloff
-                float shakeExponent = trauma * trauma;
+                float shakeIntensity = trauma * trauma;
 
                 // Generate highly smooth, continuous Perlin displacement
-                float normalizedTime = (Time.time + timeSeed) * frequency;
+                float noiseTime = (Time.time + timeSeed) * frequency;
                 
                 // Perlin returns 0..1; remapping to -1..1 centres the offset on the rest position.
-                float offsetX = maxOffset.x * shakeExponent * (Mathf.PerlinNoise(normalizedTime, 0.5f) * 2f - 1f);
-                float offsetY = maxOffset.y * shakeExponent * (Mathf.PerlinNoise(0.5f, normalizedTime) * 2f - 1f);
-                float offsetZ = maxOffset.z * shakeExponent * (Mathf.PerlinNoise(normalizedTime, normalizedTime) * 2f - 1f);
+                float offsetX = maxOffset.x * shakeIntensity * (Mathf.PerlinNoise(noiseTime, 0.5f) * 2f - 1f);
+                float offsetY = maxOffset.y * shakeIntensity * (Mathf.PerlinNoise(0.5f, noiseTime) * 2f - 1f);
+                float offsetZ = maxOffset.z * shakeIntensity * (Mathf.PerlinNoise(noiseTime, noiseTime) * 2f - 1f);
                 
-                float rotX = maxAngles.x * shakeExponent * Mathf.Sin(normalizedTime * 1.3f);
-                float rotY = maxAngles.y * shakeExponent * Mathf.Cos(normalizedTime * 1.7f);
-                float rotZ = maxAngles.z * shakeExponent * Mathf.Sin(normalizedTime * 0.9f);
+                float rotX = maxAngles.x * shakeIntensity * Mathf.Sin(noiseTime * 1.3f);
+                float rotY = maxAngles.y * shakeIntensity * Mathf.Cos(noiseTime * 1.7f);
+                float rotZ = maxAngles.z * shakeIntensity * Mathf.Sin(noiseTime * 0.9f);
 
                 // Superimpose baseline positioning and rotation smoothly
                 transform.localPosition = initialLocalPos + new Vector3(offsetX, offsetY, offsetZ);

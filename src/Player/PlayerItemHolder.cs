@@ -42,34 +42,34 @@ namespace Project.Player
             if (holdPoint == null && playerCamera != null)
             {
                 // Auto-create a local hold point aligned with the first-person camera perspective
-                GameObject hp = new GameObject("DefaultHoldPoint");
-                hp.transform.SetParent(playerCamera.transform);
-                hp.transform.localPosition = new Vector3(0.35f, -0.3f, 0.75f);
-                hp.transform.localRotation = Quaternion.identity;
-                holdPoint = hp.transform;
+                GameObject holdPointObject = new GameObject("DefaultHoldPoint");
+                holdPointObject.transform.SetParent(playerCamera.transform);
+                holdPointObject.transform.localPosition = new Vector3(0.35f, -0.3f, 0.75f);
+                holdPointObject.transform.localRotation = Quaternion.identity;
+                holdPoint = holdPointObject.transform;
             }
         }
 
         private void Start()
         {
-            if (Project.Inventory.InventoryManager.Instance != null)
+            if (InventoryManager.Instance != null)
             {
                 // Subscribing happens in Start, not Awake, so the InventoryManager singleton has
                 // had its own Awake. If it is missing at that point, this holder never updates.
-                Project.Inventory.InventoryManager.Instance.OnSelectedSlotChanged += HandleSelectedSlotChanged;
-                Project.Inventory.InventoryManager.Instance.OnSlotChanged += HandleSlotChanged;
+                InventoryManager.Instance.OnSelectedSlotChanged += HandleSelectedSlotChanged;
+                InventoryManager.Instance.OnSlotChanged += HandleSlotChanged;
 
                 // Equip initial slot
-                UpdateHeldVisual(Project.Inventory.InventoryManager.Instance.SelectedItem);
+                UpdateHeldVisual(InventoryManager.Instance.SelectedItem);
             }
         }
 
         private void OnDestroy()
         {
-            if (Project.Inventory.InventoryManager.Instance != null)
+            if (InventoryManager.Instance != null)
             {
-                Project.Inventory.InventoryManager.Instance.OnSelectedSlotChanged -= HandleSelectedSlotChanged;
-                Project.Inventory.InventoryManager.Instance.OnSlotChanged -= HandleSlotChanged;
+                InventoryManager.Instance.OnSelectedSlotChanged -= HandleSelectedSlotChanged;
+                InventoryManager.Instance.OnSlotChanged -= HandleSlotChanged;
             }
         }
 
@@ -103,9 +103,9 @@ namespace Project.Player
 
         private void HandleSelectedSlotChanged(int newIndex)
         {
-            if (Project.Inventory.InventoryManager.Instance != null)
+            if (InventoryManager.Instance != null)
             {
-                UpdateHeldVisual(Project.Inventory.InventoryManager.Instance.SelectedItem);
+                UpdateHeldVisual(InventoryManager.Instance.SelectedItem);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Project.Player
         {
             // Only a change to the selected slot rebuilds the hand visual; changes to other slots
             // are ignored.
-            if (Project.Inventory.InventoryManager.Instance != null && slotIndex == Project.Inventory.InventoryManager.Instance.SelectedSlotIndex)
+            if (InventoryManager.Instance != null && slotIndex == InventoryManager.Instance.SelectedSlotIndex)
             {
                 UpdateHeldVisual(itemData);
             }
@@ -172,11 +172,11 @@ namespace Project.Player
         /// </summary>
         public void DropCurrentItem()
         {
-            if (Project.Inventory.InventoryManager.Instance == null) return;
+            if (InventoryManager.Instance == null) return;
 
             // The inventory removes the item before anything is spawned; if no prefab or fallback
             // builds, the item is simply gone.
-            ItemDataSO droppedData = Project.Inventory.InventoryManager.Instance.DropSelectedItem();
+            ItemDataSO droppedData = InventoryManager.Instance.DropSelectedItem();
             if (droppedData == null) return;
 
             // Position spawn at hold point

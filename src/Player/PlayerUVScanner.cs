@@ -285,10 +285,10 @@ namespace Project.Player
                 // so the heard pitch follows freq.
                 float freq = Mathf.Lerp(1400f, 2400f, t / dur);
                 wavePhase = (wavePhase + 2.0f * Mathf.PI * freq / sampleRate) % (2.0f * Mathf.PI);
-                float phase = t / dur;
+                float progress = t / dur;
                 // The half-sine envelope starts and ends at zero, which avoids clicks at the edges
                 // of the clip.
-                float envelope = Mathf.Sin(phase * Mathf.PI); // Smooth fade in/out bell envelope
+                float envelope = Mathf.Sin(progress * Mathf.PI); // Smooth fade in/out bell envelope
                 data[i] = Mathf.Sin(wavePhase) * envelope * 0.5f;
             }
 
