@@ -188,10 +188,10 @@ namespace Project.Creature
             // sinks toward the player's y.
             Vector3 moveTarget = new Vector3(playerTransform.position.x, transform.position.y, playerTransform.position.z);
             Vector3 direction = (moveTarget - transform.position).normalized;
-            float distance = moveSpeed * Time.deltaTime;
+            float stepDistance = moveSpeed * Time.deltaTime;
 
             // Raycast engel kontrolu: Yaratigin cisimlere gomulmesini engeller
-            if (Physics.Raycast(transform.position + Vector3.up * 0.5f, direction, out RaycastHit hit, distance + 0.45f))
+            if (Physics.Raycast(transform.position + Vector3.up * 0.5f, direction, out RaycastHit hit, stepDistance + 0.45f))
             {
                 if (!hit.collider.isTrigger && !hit.collider.CompareTag("Player") && hit.collider.transform.root != playerTransform)
                 {
@@ -199,7 +199,7 @@ namespace Project.Creature
                 }
             }
 
-            transform.position = Vector3.MoveTowards(transform.position, moveTarget, distance);
+            transform.position = Vector3.MoveTowards(transform.position, moveTarget, stepDistance);
         }
 
         private void RotateTowardsPlayer()
@@ -306,12 +306,11 @@ namespace Project.Creature
 
             for (int i = 0; i < samples; i++)
             {
-                // This is elapsed seconds rather than a 0..1 value, so the detect pitch falls from
-                // 90 to about 70.5 Hz over 0.65 s.
-                float timeNormalized = (float)i / sampleRate;
+                // The detect pitch falls from 90 to about 70.5 Hz over the 0.65 s clip.
+                float elapsedSeconds = (float)i / sampleRate;
 
                 // 1. Kaba sinusoidal saf dusuk frekans agir titresim
-                float freq = isDetect ? 90.0f - (timeNormalized * 30.0f) : 160.0f + (Mathf.Sin(timeNormalized * 80.0f) * 40.0f);
+                float freq = isDetect ? 90.0f - (elapsedSeconds * 30.0f) : 160.0f + (Mathf.Sin(elapsedSeconds * 80.0f) * 40.0f);
                 // The phase is accumulated sample by sample, so the heard pitch follows freq.
                 phase = (phase + 2.0f * Mathf.PI * freq / sampleRate) % (2.0f * Mathf.PI);
                 float sine = Mathf.Sin(phase) * (UnityEngine.Random.value * 0.4f + 0.6f);
@@ -320,7 +319,7 @@ namespace Project.Creature
                 float noise = (UnityEngine.Random.value * 2.0f - 1.0f) * 0.35f;
 
                 // 3. Ses dalga formu zarfi (Sinus bell-curve envelope)
-                float envelope = Mathf.Sin(Mathf.PI * (timeNormalized / duration));
+                float envelope = Mathf.Sin(Mathf.PI * (elapsedSeconds / duration));
 
                 // The peak sample magnitude is 0.65 + 0.35*0.35, about 0.77, so the mix stays
                 // within the -1..1 range.

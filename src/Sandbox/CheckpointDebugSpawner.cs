@@ -74,12 +74,12 @@ namespace Project.Sandbox
             // Spawns at the exit waypoint by default; the NPC's path to the booth is set up by
             // CheckpointManager.
             GameObject scientistObj = Instantiate(scientistPrefab, spawnPoint.position, spawnPoint.rotation);
-            ScientistComponent comp = scientistObj.GetComponent<ScientistComponent>();
-            if (comp != null)
+            ScientistComponent scientist = scientistObj.GetComponent<ScientistComponent>();
+            if (scientist != null)
             {
                 // Impostor and real scientist share the same data, so only the prefab tells them
                 // apart.
-                comp.Initialize(testScientistData);
+                scientist.Initialize(testScientistData);
             }
 
             NPCController npc = scientistObj.GetComponent<NPCController>();
@@ -108,10 +108,10 @@ namespace Project.Sandbox
             }
 
             GameObject skinObj = Instantiate(skinwalkerPrefab, spawnPoint.position, spawnPoint.rotation);
-            ScientistComponent comp = skinObj.GetComponent<ScientistComponent>();
-            if (comp != null)
+            ScientistComponent scientist = skinObj.GetComponent<ScientistComponent>();
+            if (scientist != null)
             {
-                comp.Initialize(testScientistData);
+                scientist.Initialize(testScientistData);
             }
 
             NPCController npc = skinObj.GetComponent<NPCController>();

@@ -158,14 +158,14 @@ namespace Project.Sandbox
         /// </summary>
         private IEnumerator RunFullScenarioRoutine()
         {
-            Debug.Log("<color=#ffff55><b>==================== PHASE 11 ENTEGRASYON SENARYOSU BAŞLADI ====================</b></color>");
+            Debug.Log("<color=#ffff55><b>==================== ENTEGRASYON SENARYOSU BAŞLADI ====================</b></color>");
             
             // ==========================================================
             // ADIM 1: Generator alarmı ve kapıdan çıkma zorunluluğu
             // ==========================================================
             currentStep = IntegrationStep.Step1_GeneratorAlarm;
             currentObjective = "1. Aşama: Jeneratör arızalandı! Ekipman çantasını alıp kulübeden çıkın.";
-            Debug.Log($"[PHASE 11] {currentObjective}");
+            Debug.Log($"[ENTEGRASYON] {currentObjective}");
 
             if (TaskManager.Instance != null)
             {
@@ -185,7 +185,7 @@ namespace Project.Sandbox
             // ==========================================================
             currentStep = IntegrationStep.Step2_DoorOpenedLeaving;
             currentObjective = "2. Aşama: Kapı açıldı. Koridorda dikkatli ilerleyin (Kapı açık uyarısı!).";
-            Debug.Log($"[PHASE 11] {currentObjective}");
+            Debug.Log($"[ENTEGRASYON] {currentObjective}");
             // Gives the player a moment in the corridor before the creature appears.
             yield return new WaitForSeconds(3.0f);
 
@@ -194,7 +194,7 @@ namespace Project.Sandbox
             // ==========================================================
             currentStep = IntegrationStep.Step3_CreatureAmbush;
             currentObjective = "3. Aşama: Tehlike! Açık kapıdan sızan yaratık saldırıyor, pompalıyla etkisiz hale getirin!";
-            Debug.LogWarning($"<color=red>[PHASE 11] {currentObjective}</color>");
+            Debug.LogWarning($"<color=red>[ENTEGRASYON] {currentObjective}</color>");
 
             // Spawned before the generator wait so the creature is present during the repair.
             SpawnCorridorCreature();
@@ -213,7 +213,7 @@ namespace Project.Sandbox
             // ==========================================================
             currentStep = IntegrationStep.Step4_GeneratorRepaired;
             currentObjective = "5. Aşama: Jeneratör onarıldı. Güvenlik kulübesine dönün ve kapıyı kapatın!";
-            Debug.Log($"<color=#55ff55>[PHASE 11] {currentObjective}</color>");
+            Debug.Log($"<color=#55ff55>[ENTEGRASYON] {currentObjective}</color>");
             yield return new WaitForSeconds(2.0f);
 
             // ==========================================================
@@ -221,7 +221,7 @@ namespace Project.Sandbox
             // ==========================================================
             currentStep = IntegrationStep.Step5_BoothInspection;
             currentObjective = "6. Aşama: Kabinde şüpheli var! UV Dedektörü ve Diyalog hafızasıyla kontrol edip müdahale edin.";
-            Debug.LogWarning($"<color=#ffff55>[PHASE 11] {currentObjective}</color>");
+            Debug.LogWarning($"<color=#ffff55>[ENTEGRASYON] {currentObjective}</color>");
 
             // The scenario only continues past this step through HandleCheckpointDecision changing
             // the step; with nothing spawned or no checkpoint manager no decision can arrive, so
@@ -241,8 +241,8 @@ namespace Project.Sandbox
             // Example: 3 errors at start and 4 now gives +1.
             int earnedErrors = (ErrorManager.Instance != null ? ErrorManager.Instance.CurrentErrors : 0) - startErrors;
 
-            Debug.Log("<color=#55ff55><b>==================== PHASE 11 ENTEGRASYON SENARYOSU BİTTİ ====================</b></color>");
-            Debug.Log($"[PHASE 11 RAPORU] Kazanılan Token: +{earnedTokens} | Eklenen Hata: +{earnedErrors}");
+            Debug.Log("<color=#55ff55><b>==================== ENTEGRASYON SENARYOSU BİTTİ ====================</b></color>");
+            Debug.Log($"[ENTEGRASYON RAPORU] Kazanılan Token: +{earnedTokens} | Eklenen Hata: +{earnedErrors}");
 
             // Cleared so a later start does not stop a coroutine that has already finished.
             activeScenarioCoroutine = null;
@@ -273,7 +273,7 @@ namespace Project.Sandbox
         {
             if (skinwalkerNPCPrefab == null || npcSpawnPoint == null)
             {
-                Debug.LogError("[PHASE 11] Eksik Skinwalker Prefab veya Spawn Point!");
+                Debug.LogError("[ENTEGRASYON] Eksik Skinwalker Prefab veya Spawn Point!");
                 return;
             }
 
@@ -281,11 +281,11 @@ namespace Project.Sandbox
             NPCController npc = spawned.GetComponent<NPCController>();
             // Either component may be missing; only the ScientistComponent gets the data, and the
             // NPC is handed over even if it is null.
-            ScientistComponent sci = spawned.GetComponent<ScientistComponent>();
+            ScientistComponent scientist = spawned.GetComponent<ScientistComponent>();
 
-            if (sci != null && drArisData != null)
+            if (scientist != null && drArisData != null)
             {
-                sci.Initialize(drArisData);
+                scientist.Initialize(drArisData);
             }
 
             CheckpointManager.Instance?.AssignNPC(npc);

@@ -54,14 +54,14 @@ namespace Project.Scientist
         public string GetInteractionPrompt()
         {
             // Falls back to "Scientist" when no profile or identity is assigned.
-            string name = scientistData != null && scientistData.IdentityData != null ? scientistData.IdentityData.EmployeeName : "Scientist";
+            string scientistName = scientistData != null && scientistData.IdentityData != null ? scientistData.IdentityData.EmployeeName : "Scientist";
             
             if (npcController != null && npcController.IsExitingFacility)
             {
-                return $"E - Interrogate Exiting {name} (Intercom)";
+                return $"E - Interrogate Exiting {scientistName} (Intercom)";
             }
 
-            return $"E - Interrogate {name} (Intercom)";
+            return $"E - Interrogate {scientistName} (Intercom)";
         }
 
         public void Interact(GameObject interactor)
