@@ -70,7 +70,7 @@ namespace Project.Skinwalker
         }
 
         /// <summary>
-        /// Handles catastrophic Stage 3 actions if a Skinwalker NPC is successfully cleared.
+        /// Handles the catastrophic outcome when a Skinwalker NPC is successfully cleared.
         /// </summary>
         public void HandleSkinwalkerAllowed(NPCController npc)
         {
